@@ -1,0 +1,441 @@
+using System;
+using System.Windows;
+using System.Collections.Generic;
+using System.Text;
+using System.Xml;
+using System.Net.Sockets;
+using System.Net;
+using System.Threading;
+using System.Windows.Threading;
+
+namespace RALNOLIO.Multitouch.Client
+{
+    /// <summary>
+    /// Connects to the touch server, reads NUL-terminated XML messages, and forwards touch points
+    /// for ids 0 to 31 to TouchEntry on the UI thread.
+    /// </summary>
+    class MTSocketClient1
+    {
+        private Socket sock;
+        public string appExePath;
+        public int appProcessId = -1;
+
+        /// <summary>
+        /// Accumulates received text until a NUL terminator completes a message. A message split
+        /// across reads is kept whole.
+        /// </summary>
+        internal string dataStr = "";
+        internal XmlDocument xml;
+        internal RawBlob[] rawTouchBlobs;
+
+        internal ZeroParamHandler ConnectedCallBack;
+        internal ZeroParamHandler ConnectFailCallBack;
+
+        /// <summary>
+        /// Signalled by SendCallback. It is never reset, so only the first WaitOne actually waits
+        /// for a send.
+        /// </summary>
+        ManualResetEvent sendDone = new ManualResetEvent(false);
+
+        internal double LastDataTimeStamp = 0;
+       
+        internal MTSocketClient1()
+        {
+            // There are 32 slots, and ParseTouchData ignores any id outside 0 to 31.
+            rawTouchBlobs = new RawBlob[32];
+            for (int i = 0; i < 32; i++)
+            {
+                rawTouchBlobs[i] = new RawBlob();
+                rawTouchBlobs[i].id = i;
+            }
+            LastDataTimeStamp = 0.0;
+            xml = new XmlDocument();
+        }
+
+        /// <summary>
+        /// Connecting runs on a new thread. A second call is ignored only once sock has been
+        /// assigned.
+        /// </summary>
+        public void Init()
+        {
+            if (sock != null)
+                return;
+            try
+            {
+                Thread connectThread = new Thread(new ThreadStart(BeginConnect));
+                connectThread.Name = "SocketThread";
+                connectThread.Start();
+
+
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void BeginConnect()
+        {
+
+            try
+            {
+                IPAddress ipAddress = IPAddress.Parse(TouchOptions.IP_Address);
+                IPEndPoint endPoint = new IPEndPoint(ipAddress, TouchOptions.Port);
+                sock = new Socket(AddressFamily.InterNetwork,
+                              SocketType.Stream,
+                              ProtocolType.Tcp);
+
+                // Connect to the remote endpoint.
+                sock.BeginConnect(endPoint,
+                                         new AsyncCallback(ConnectCallback),
+                                         sock);
+            }
+            catch (Exception)
+            {
+            }
+
+        }
+
+        /// <summary>
+        /// Order: send the threshold, wait, notify the owner, then start reading. The first message
+        /// read is treated as the server's version info.
+        /// </summary>
+        private void ConnectCallback(IAsyncResult ar)
+        {
+            try
+            {
+                Socket client = (Socket)ar.AsyncState;
+                client.EndConnect(ar);
+
+                // Send a move_threshold request.
+                string sendString = MTSocketServer.GetMoveThresholdString();
+                byte[] byteData = Encoding.ASCII.GetBytes(sendString);
+                client.BeginSend(byteData, 0, byteData.Length,
+                                         0, new AsyncCallback(SendCallback), client);
+                sendDone.WaitOne();
+
+                //the callback to the sub-class
+                if (null != this.ConnectedCallBack)
+                {
+                    this.ConnectedCallBack();
+                }
+
+                //begin receiving data in a callback loop.
+                ReceiveSocketData();
+            }
+            catch (Exception)
+            {
+                //not connectable, notify the owner.
+                if (null != this.ConnectFailCallBack)
+                {
+                    this.ConnectFailCallBack();
+                }
+            }
+        }
+
+        private void ReceiveSocketData()
+        {
+            try
+            {
+                StateObject state = new StateObject();
+                state.workSocket = sock;
+
+                sock.BeginReceive(state.buffer, 0, 1024, 0,
+                                                new AsyncCallback(ReceiveServerInforCallback), state);
+            }
+            catch (Exception)
+            {
+            }
+
+        }
+
+        /// <summary>
+        /// Handles the first received data as server information. Only a non-old server gets the
+        /// identification request and the frame loop, so an old server stops the reading here.
+        /// </summary>
+        private void ReceiveServerInforCallback(IAsyncResult ar)
+        {
+
+            ReceiveSocketString(ar);
+            //parse the server infor. provided by the startup string. 
+            ParseDataCallback(ParserServerInfor);
+            try
+            {
+                if (!MTSocketServer.isOldVersion)
+                {
+
+                    StateObject state = (StateObject)ar.AsyncState;
+                    Socket client = state.workSocket;
+                    //Sending identification string
+                    if (appProcessId > 0 || !string.IsNullOrEmpty(appExePath))
+                    {
+                        string sendString = MTSocketServer.GetRequestString();
+                        byte[] byteData = Encoding.ASCII.GetBytes(sendString);
+                        client.BeginSend(byteData, 0, byteData.Length,
+                                         0, new AsyncCallback(SendCallback), client);
+                    }
+                    //waiting send thread finished, then continue the loop
+                    sendDone.WaitOne();
+               
+
+                    //begin a new loop
+                    client.BeginReceive(state.buffer, 0, 1024, 0,
+                                        new AsyncCallback(ReceiveDataCallback), state);
+
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void SendCallback(IAsyncResult ar)
+        {
+            try
+            {
+                // Signal that the request is complete.
+                sendDone.Set();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+
+        private void ReceiveSocketString(IAsyncResult ar)
+        {
+            StateObject state = (StateObject)ar.AsyncState;
+            Socket client = state.workSocket;
+            try
+            {
+                int dataReadLen = client.EndReceive(ar);
+
+                // A read of zero bytes means the peer closed, and nothing is appended.
+                if (dataReadLen > 0)
+                {
+                    dataStr += Encoding.ASCII.GetString(state.buffer, 0, dataReadLen);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void ReceiveDataCallback(IAsyncResult ar)
+        {
+            ReceiveSocketString(ar);
+            ParseDataCallback(ParseTouchData);
+            try
+            {
+                StateObject state = (StateObject)ar.AsyncState;
+                Socket client = state.workSocket;
+                // Re-arms the read even after a zero-byte read or an error.
+                client.BeginReceive(state.buffer, 0, 1024, 0,
+                                                new AsyncCallback(ReceiveDataCallback), state);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Splits dataStr at each NUL and hands every message that parses as XML to the callback.
+        /// </summary>
+        internal void ParseDataCallback(ZeroParamHandler parseCallBack)
+        {
+            if (!string.IsNullOrEmpty(this.dataStr))
+            {
+                this.LastDataTimeStamp = TouchUtil.GetTimer();
+
+                int msgEnd = dataStr.IndexOf('\0');
+
+                // Stops when the next NUL is at index 0, so an empty message at the front stays in
+                // the buffer and blocks later messages.
+                while (msgEnd > 0)
+                {
+                    string xmlMsg = dataStr.Substring(0, msgEnd);
+                    bool xmlMsgLoaded = true;
+                    try
+                    {
+                        xml.LoadXml(xmlMsg);
+                    }
+                    catch
+                    {
+                        xmlMsgLoaded = false;
+                        //read the next xml string.
+                    }
+                    if (xmlMsgLoaded) 
+                    {
+                        parseCallBack();
+                    }
+
+                    // Clears the shared document so the next message does not inherit nodes.
+                    xml.RemoveAll();
+
+                    try
+                    {
+                        if ((msgEnd + 1) <= dataStr.Length)
+                        {
+                            dataStr = dataStr.Remove(0, (msgEnd + 1));
+                        }
+                        else
+                        {
+                            dataStr = "";
+                        }
+                    }
+                    catch
+                    {
+                        dataStr = "";
+                    }
+
+                    //judge the rest strings
+                    msgEnd = dataStr.IndexOf('\0');
+                }
+            }
+        }
+
+        private void ParserServerInfor()
+        {
+            MTSocketServer.ParserXml2ServerInfor(xml);
+        }
+
+        /// <summary>
+        /// Updates raw blobs from a "frame" message. Each property array is ordered as id, action,
+        /// x, y, w, h. The changes are then pushed to the UI thread.
+        /// </summary>
+        internal void ParseTouchData()
+        {
+            XmlNodeList clist = xml.ChildNodes;
+            int touchDataCount = 0;
+            for (int i = 0; i < clist.Count; i++)
+            {
+                XmlNode cNode = clist.Item(i);
+                if ((cNode.Attributes["name"] != null) && (cNode.Attributes["name"].Value == "frame"))
+                {
+                    XmlNodeList arglist = cNode.SelectNodes("arguments")[0].ChildNodes;
+                    try
+                    {
+                        // The touch object is the third argument of the frame.
+                        XmlNode objnode = arglist.Item(2);
+                        XmlNodeList propList = objnode.SelectNodes("property");
+                        for (int j = 0; j < propList.Count; j++)
+                        {
+                            XmlNode pNode = propList.Item(j);
+                            XmlNodeList argList = pNode.SelectNodes("array")[0].ChildNodes;
+                            int setid = int.Parse(argList[0].InnerText);
+
+                            if (setid < 32 && setid >= 0)
+                            {
+                                int blobAction = int.Parse(argList[1].InnerText);
+                                // Only legal transitions are accepted: after DOWN or MOVE comes
+                                // MOVE or UP, and after UP only DOWN. Repeats and out-of-order
+                                // actions are dropped.
+                                if (CheckAction(blobAction, this.rawTouchBlobs[setid].action))
+                                {
+                                    rawTouchBlobs[setid].action = blobAction;
+                                    rawTouchBlobs[setid].x = int.Parse(argList[2].InnerText);
+                                    rawTouchBlobs[setid].y = int.Parse(argList[3].InnerText);
+                                    rawTouchBlobs[setid].w = int.Parse(argList[4].InnerText);
+                                    rawTouchBlobs[setid].h = int.Parse(argList[5].InnerText);
+
+                                    rawTouchBlobs[setid].isNewAction = true;
+
+                                    touchDataCount++;
+                                }
+                            }
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // A malformed frame skips dispatch entirely, so blobs already marked new
+                        // wait for the next good frame.
+                        continue;
+                    }
+                    // Invoke is synchronous and blocks the socket thread until the UI thread has
+                    // processed the frame.
+                    MultiTouch.mainWinRef.Dispatcher.Invoke(DispatcherPriority.Input,
+                                       new Action(delegate
+                                       {
+                                           int count = 0;
+                                           for (int ib = 0; ib < 32; ib++)
+                                           {
+                                               if (rawTouchBlobs[ib].isNewAction == true)
+                                               {
+                                                   rawTouchBlobs[ib].isNewAction = false;
+                                                   TouchEntry.UpdateTouchEntry(rawTouchBlobs[ib].id,
+                                                       (TouchAction)rawTouchBlobs[ib].action,
+                                                       rawTouchBlobs[ib].x,
+                                                       rawTouchBlobs[ib].y,
+                                                       rawTouchBlobs[ib].w,
+                                                       rawTouchBlobs[ib].h
+                                                       );
+                                                   // Stops scanning once every blob updated in this
+                                                   // frame has been sent.
+                                                   if (++count == touchDataCount)
+                                                       break;
+                                               }
+                                           }
+
+                                           TouchEntry.OnTouchEnterFrame();
+                                       }));
+                }
+            }
+
+        }
+        //为确保最后的数据更新，事实上只需要在最后OnTouchEnter执行一次
+        internal void ClearAllBlobs()
+        {
+            // Forces an UP for every touch not already up, so the app sees every press released.
+            MultiTouch.mainWinRef.Dispatcher.Invoke(DispatcherPriority.Input,
+                             new Action(delegate()
+                             {
+                                 for (int ib = 0; ib < 32; ib++)
+                                 {
+                                     if (rawTouchBlobs[ib].action != (int)TouchAction.UP)
+                                     {
+                                         rawTouchBlobs[ib].isNewAction = false;
+                                         rawTouchBlobs[ib].action = (int)TouchAction.UP;
+                                         TouchEntry.UpdateTouchEntry(rawTouchBlobs[ib].id,
+                                             (TouchAction)rawTouchBlobs[ib].action,
+                                             rawTouchBlobs[ib].x,
+                                             rawTouchBlobs[ib].y,
+                                             rawTouchBlobs[ib].w,
+                                             rawTouchBlobs[ib].h
+                                             );
+                                     }
+                                 }
+                                 TouchEntry.OnTouchEnterFrame();
+
+                             }));
+        }
+        private bool CheckAction(int action, int lastAction)
+        {
+            switch (lastAction)
+            {
+                case (int)TouchAction.DOWN:
+                    return action == (int)TouchAction.MOVE || action == (int)TouchAction.UP;         //down: move or up
+                case (int)TouchAction.MOVE:
+                    return action == (int)TouchAction.MOVE || action == (int)TouchAction.UP;
+                case (int)TouchAction.UP:
+                    return action == (int)TouchAction.DOWN;
+                default:
+                    return false;//error
+            }
+        }
+
+        public void Close()
+        {
+            try
+            {
+                this.sock.Close();
+                sock = null;
+            }
+            catch (Exception)
+            { 
+            }
+
+            dataStr = null;
+
+
+        }
+    }
+}
