@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 
@@ -42,11 +43,18 @@ namespace RALNOLIO.Multitouch
 		internal virtual bool IsHandledEventsToo { get { return isHandledEventsToo; } set { isHandledEventsToo = value; } }
 		private bool isHandledEventsToo;
 
+		/// <summary>
+		/// True while the gesture is attached and may act; a manipulator clears it once its
+		/// inertia has run out and sets it again when a new manipulation starts.
+		/// </summary>
+		public bool IsActive { get; protected set; }
+
 		public BaseGesture() : base()
 		{
 			GestureEvent = null;
 			_obj = null;
 			isHandledEventsToo = false;
+			IsActive = true;
 		}
 
 		~BaseGesture()
@@ -66,6 +74,27 @@ namespace RALNOLIO.Multitouch
 				genericHandler(e);
 		}
 
+
+		/// <summary>
+		/// Raises args on the gesture's element, where TouchManager.AddGesture added the handler.
+		/// </summary>
+		protected void RaiseGestureEvent(BaseGestureEventArgs args)
+		{
+			Obj.RaiseEvent(args);
+		}
+
+		/// <summary>
+		/// Gives args a snapshot of the manager's blobs as they are now.
+		/// </summary>
+		protected void AppendTouchBlobInfor(BaseGestureEventArgs args)
+		{
+			List<BlobInfo> blobs = new List<BlobInfo>();
+			foreach (BlobInfo blob in Manager.Blobs)
+			{
+				blobs.Add(blob.Clone());
+			}
+			args.BlobInfoList = blobs;
+		}
 
 		public virtual void TouchDownHandler(TouchEventArgs e) { }
 		public virtual void TouchMoveHandler(TouchEventArgs e) { }

@@ -173,7 +173,8 @@ namespace RALNOLIO.Multitouch
     internal class Blob : BlobInfo
     {
         /// <summary>
-        /// Shared by all windows. Id is also the array slot, so the limit of 32 ids is fixed here.
+        /// Shared by all windows. Id is also the array slot: 0 to 31 for the touch server's touches
+        /// and 32 for the mouse's, so the limit of 33 ids is fixed here.
         /// </summary>
         internal static Collection<int> touchIDs;
 
@@ -183,9 +184,9 @@ namespace RALNOLIO.Multitouch
         static Blob()
         {
             touchIDs = new Collection<int>();
-            currTouchBlobs = new Blob[32];
-            lastTouchBlobs = new Blob[32];
-            for (int i = 0; i < 32; i++)
+            currTouchBlobs = new Blob[33];
+            lastTouchBlobs = new Blob[33];
+            for (int i = 0; i < 33; i++)
             {
                 currTouchBlobs[i] = null;
                 lastTouchBlobs[i] = null;

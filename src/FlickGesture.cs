@@ -54,6 +54,11 @@ namespace RALNOLIO.Multitouch
         /// 在最後一個觸點離開的幀的中間時刻判定是否發送事件
         /// </summary>
         private Rect LastFrameRect;
+
+        /// <summary>
+        /// Fingers down within DownDurationInFrame, the ones the flick is made of
+        /// </summary>
+        private int DownTouchCount;
         /// <summary>
         /// 一次手勢的書面觸點個數開始的下限值。也就是這個值到那個值之間的才是合法值
         /// </summary>
@@ -140,6 +145,7 @@ namespace RALNOLIO.Multitouch
                 {
                     IsDownProperly = true;
                     InitialDownRect = CalMultiTouchRect();
+                    DownTouchCount = Manager.TouchIDs.Count;
                 }
             }
             else  // 超過最大值或最小值則拒絕這次手勢
@@ -209,7 +215,7 @@ namespace RALNOLIO.Multitouch
                         if (!LastFrameRect.Contains(InitialPoint))
                         {
                             RaiseGestureEvent(new FlickEventArgs(this.GestureEvent,
-                                LastPoint.X, LastPoint.Y, new Vector(LastPoint.X - InitialPoint.X, LastPoint.Y - InitialPoint.Y)));
+                                LastPoint.X, LastPoint.Y, new Vector(LastPoint.X - InitialPoint.X, LastPoint.Y - InitialPoint.Y), DownTouchCount));
                         }
                         IsReadyToFireEvent = false;
                     }

@@ -5,11 +5,6 @@ namespace RALNOLIO.Multitouch
     /// </summary>
     public delegate void TouchHandler(object sender, TouchEventArgs e);
 
-    /// <summary>
-    /// Internal, and takes only the args with no sender, unlike the public handlers.
-    /// </summary>
-    internal delegate void TouchInvokeHandler(TouchEventArgs e);
-
     public delegate void GestureHandler(object sender, GestureEventArgs e);
 
     public delegate void DragHandler(object sender, DragMoveEventArgs e);

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using RALNOLIO.Multitouch.Client;
+using RALNOLIO.Multitouch.Controls;
 
 namespace RALNOLIO.Multitouch
 {
@@ -58,8 +59,8 @@ namespace RALNOLIO.Multitouch
             }
         }
         /// <summary>
-        /// Ids index fixed 32-slot arrays, so any id outside them is dropped silently. The id is
-        /// added to the tracked list before any blob exists for it.
+        /// Ids index fixed 33-slot arrays (32 is the mouse), so any id outside them is dropped
+        /// silently. The id is added to the tracked list before any blob exists for it.
         /// </summary>
         internal static void UpdateTouchEntry(int id, TouchAction action, int xx, int yy, int width, int height)
         {
@@ -94,6 +95,7 @@ namespace RALNOLIO.Multitouch
             var win = Application.Current.MainWindow;
             windowPt.X = globalX - (int)win.Left;
             windowPt.Y = globalY - (int)win.Top;
+            currentDisobj = null;
             VisualTreeHelper.HitTest(win, null, hitTestResult, new PointHitTestParameters(new Point(windowPt.X, windowPt.Y)));
             if (currentDisobj == null)
             {
@@ -209,6 +211,12 @@ namespace RALNOLIO.Multitouch
                     var gesture = touchManager.GestureList[i];
                     gesture.OnFrame(currFrameID);
                 }
+            }
+
+            // The overlay redraws from the live touches every frame.
+            if (TouchViewer.instance != null)
+            {
+                TouchViewer.instance.InvalidateVisual();
             }
 
             currFrameID++;

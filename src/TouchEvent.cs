@@ -54,6 +54,11 @@ namespace RALNOLIO.Multitouch
         public static readonly RoutedEvent SingleTouchEvent = EventManager.RegisterRoutedEvent
             ("SINGLETOUCH", RoutingStrategy.Direct, typeof(GestureHandler), typeof(TouchEvent));
 
+        public static readonly RoutedEvent TouchStartEvent = EventManager.RegisterRoutedEvent
+            ("TOUCHSTART", RoutingStrategy.Direct, typeof(GestureHandler), typeof(TouchEvent));
+        public static readonly RoutedEvent TouchEndEvent = EventManager.RegisterRoutedEvent
+            ("TOUCHEND", RoutingStrategy.Direct, typeof(GestureHandler), typeof(TouchEvent));
+
         public static readonly RoutedEvent SecondDownEvent = EventManager.RegisterRoutedEvent
             ("SECONDDOWN", RoutingStrategy.Direct, typeof(GestureHandler), typeof(TouchEvent));
         public static readonly RoutedEvent SecondUpEvent = EventManager.RegisterRoutedEvent
@@ -89,8 +94,8 @@ namespace RALNOLIO.Multitouch
         public static readonly RoutedEvent ZoomEvent = EventManager.RegisterRoutedEvent
             ("ZOOM", RoutingStrategy.Direct, typeof(ZoomHandler), typeof(TouchEvent));
         /// <summary>
-        /// Manipulate args gather rotate, zoom, single-move and dual-move args as children (see
-        /// ManipulateEventArgs.AddChild), so one handler can see the combined totals.
+        /// Manipulate args carry one frame's move, scale and rotation deltas and the rotation
+        /// centre, so one handler can see the combined change.
         /// </summary>
         public static readonly RoutedEvent ManipulateEvent = EventManager.RegisterRoutedEvent
             ("MANIPULATE", RoutingStrategy.Direct, typeof(ManipulateHandler), typeof(TouchEvent));

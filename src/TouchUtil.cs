@@ -116,6 +116,40 @@ namespace RALNOLIO.Multitouch
             return (((rc.Left <= pt.X) && (rc.Right >= pt.X)) && ((rc.Top <= pt.Y) && (rc.Bottom >= pt.Y)));
         }
 
+        /// <summary>
+        /// The first point where the segment from start along move crosses an edge of bound, or
+        /// null when the segment crosses no edge.
+        /// </summary>
+        internal static Point? vectorCrossingRect(Point start, Vector move, Rect bound)
+        {
+            Point? crossing = null;
+            double firstT = double.MaxValue;
+            double[] edges = { bound.Left, bound.Right, bound.Top, bound.Bottom };
+            for (int i = 0; i < edges.Length; i++)
+            {
+                // Edges 0 and 1 are vertical lines, 2 and 3 horizontal ones.
+                bool isVertical = i < 2;
+                double along = isVertical ? move.X : move.Y;
+                if (along == 0)
+                {
+                    continue;
+                }
+                double t = (edges[i] - (isVertical ? start.X : start.Y)) / along;
+                if (t < 0 || t > 1 || t >= firstT)
+                {
+                    continue;
+                }
+                Point pt = isVertical ? new Point(edges[i], start.Y + move.Y * t)
+                                      : new Point(start.X + move.X * t, edges[i]);
+                if (RectContainPoint(bound, pt))
+                {
+                    firstT = t;
+                    crossing = pt;
+                }
+            }
+            return crossing;
+        }
+
 
         private static double DotProduct(Vector v1, Vector v2)
         {

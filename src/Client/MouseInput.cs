@@ -86,7 +86,7 @@ namespace RALNOLIO.Multitouch.Client
             {
                 if (IsMouseDown)
                 {
-                    if (TouchEntry.CurrFrameID - MouseDownFrame >= TouchOptions.InputMouseDelayFrameCount)
+                    if (TouchEntry.currFrameID - MouseDownFrame >= TouchOptions.InputMouseDelayFrameCount)
                     {
                       //if current touch collide any depicted blob,cancel the mouse.
                         Rect rect = default(Rect);
@@ -183,7 +183,7 @@ namespace RALNOLIO.Multitouch.Client
                 IsMouseDown = true;
                 MouseAction = 0;
 
-                MouseDownFrame = TouchEntry.CurrFrameID;
+                MouseDownFrame = TouchEntry.currFrameID;
             }
         }
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using RALNOLIO.Multitouch.Client;
 using System.Windows.Ink;
-using RALNOLIO.Multitouch.TUIO;
 using System.Windows.Threading;
 
 namespace RALNOLIO.Multitouch.Controls
@@ -149,6 +148,13 @@ namespace RALNOLIO.Multitouch.Controls
                 
             // ConnectFailed is the callback handed to the touch client; it shows a warning box.
             MultiTouch.Init(ConnectFailed);
+
+            // Each frame hands the mouse's touch, when it is one, to TouchEntry.
+            MouseInput.Instance.Init();
+            FrameTimer = new DispatcherTimer();
+            FrameTimer.Tick += new EventHandler(OnEnterFrame);
+            FrameTimer.Interval = TimeSpan.FromMilliseconds(20);
+            FrameTimer.Start();
         }
 
         private static void ConnectFailed()
@@ -219,6 +225,12 @@ namespace RALNOLIO.Multitouch.Controls
         #endregion
         private static void OnEnterFrame(object sender, EventArgs e)
         {
+            MouseInput.Instance.TestIsValidTouch();
+            if (MouseInput.Instance.IsValidTouch)
+            {
+                int[] data = MouseInput.Instance.GetMouseTouchData();
+                TouchEntry.UpdateTouchEntry(data[0], (TouchAction)data[1], data[2], data[3], data[4], data[5]);
+            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using RALNOLIO.Multitouch.Utility;
@@ -20,16 +21,18 @@ namespace RALNOLIO.Multitouch.Controls
 			item.IsSelected = true;
 			 
 
-			// Calls ListBox's non-public UpdateAnchorAndActionItem by name, so later range
-			// selection anchors on the touched item. It breaks if that member is renamed.
+			// Calls ListBox's non-public UpdateAnchorAndActionItem by name with the item's ItemInfo,
+			// so later range selection anchors on the touched item. It breaks if that member is
+			// renamed.
 			CrackedUpdateAnchorAndActionItem(item);
 
 		}
 
 		private void CrackedUpdateAnchorAndActionItem(ListBoxItem listItem)
 		{
+			object itemInfo = typeof(ItemsControl).GetMethod("ItemInfoFromContainer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, new object[] {listItem});
 			Dynamic<ListBox>.DynamicBase<ProcParams<ListBox>>.Params.Instance
-				.Procedure.CreateDelegate("UpdateAnchorAndActionItem").Invoke(this, new object[] {listItem});
+				.Procedure.CreateDelegate("UpdateAnchorAndActionItem").Invoke(this, new object[] {itemInfo});
 		}
 	
 		protected override DependencyObject GetContainerForItemOverride()

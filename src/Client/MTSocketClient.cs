@@ -14,32 +14,32 @@ namespace RALNOLIO.Multitouch.Client
     /// Connects to the touch server, reads NUL-terminated XML messages, and forwards touch points
     /// for ids 0 to 31 to TouchEntry on the UI thread.
     /// </summary>
-    class MTSocketClient1
+    static class MTSocketClient
     {
-        private Socket sock;
-        public string appExePath;
-        public int appProcessId = -1;
+        private static Socket sock;
+        public static string appExePath;
+        public static int appProcessId = -1;
 
         /// <summary>
         /// Accumulates received text until a NUL terminator completes a message. A message split
         /// across reads is kept whole.
         /// </summary>
-        internal string dataStr = "";
-        internal XmlDocument xml;
-        internal RawBlob[] rawTouchBlobs;
+        internal static string dataStr = "";
+        internal static XmlDocument xml;
+        internal static RawBlob[] rawTouchBlobs;
 
-        internal ZeroParamHandler ConnectedCallBack;
-        internal ZeroParamHandler ConnectFailCallBack;
+        internal static ZeroParamHandler ConnectedCallBack;
+        internal static ZeroParamHandler ConnectFailCallBack;
 
         /// <summary>
         /// Signalled by SendCallback. It is never reset, so only the first WaitOne actually waits
         /// for a send.
         /// </summary>
-        ManualResetEvent sendDone = new ManualResetEvent(false);
+        static ManualResetEvent sendDone = new ManualResetEvent(false);
 
-        internal double LastDataTimeStamp = 0;
+        internal static double LastDataTimeStamp = 0;
        
-        internal MTSocketClient1()
+        static MTSocketClient()
         {
             // There are 32 slots, and ParseTouchData ignores any id outside 0 to 31.
             rawTouchBlobs = new RawBlob[32];
@@ -56,7 +56,7 @@ namespace RALNOLIO.Multitouch.Client
         /// Connecting runs on a new thread. A second call is ignored only once sock has been
         /// assigned.
         /// </summary>
-        public void Init()
+        public static void Init()
         {
             if (sock != null)
                 return;
@@ -73,7 +73,7 @@ namespace RALNOLIO.Multitouch.Client
             }
         }
 
-        private void BeginConnect()
+        private static void BeginConnect()
         {
 
             try
@@ -99,7 +99,7 @@ namespace RALNOLIO.Multitouch.Client
         /// Order: send the threshold, wait, notify the owner, then start reading. The first message
         /// read is treated as the server's version info.
         /// </summary>
-        private void ConnectCallback(IAsyncResult ar)
+        private static void ConnectCallback(IAsyncResult ar)
         {
             try
             {
@@ -114,9 +114,9 @@ namespace RALNOLIO.Multitouch.Client
                 sendDone.WaitOne();
 
                 //the callback to the sub-class
-                if (null != this.ConnectedCallBack)
+                if (null != ConnectedCallBack)
                 {
-                    this.ConnectedCallBack();
+                    ConnectedCallBack();
                 }
 
                 //begin receiving data in a callback loop.
@@ -125,14 +125,14 @@ namespace RALNOLIO.Multitouch.Client
             catch (Exception)
             {
                 //not connectable, notify the owner.
-                if (null != this.ConnectFailCallBack)
+                if (null != ConnectFailCallBack)
                 {
-                    this.ConnectFailCallBack();
+                    ConnectFailCallBack();
                 }
             }
         }
 
-        private void ReceiveSocketData()
+        private static void ReceiveSocketData()
         {
             try
             {
@@ -152,7 +152,7 @@ namespace RALNOLIO.Multitouch.Client
         /// Handles the first received data as server information. Only a non-old server gets the
         /// identification request and the frame loop, so an old server stops the reading here.
         /// </summary>
-        private void ReceiveServerInforCallback(IAsyncResult ar)
+        private static void ReceiveServerInforCallback(IAsyncResult ar)
         {
 
             ReceiveSocketString(ar);
@@ -188,7 +188,7 @@ namespace RALNOLIO.Multitouch.Client
             }
         }
 
-        private void SendCallback(IAsyncResult ar)
+        private static void SendCallback(IAsyncResult ar)
         {
             try
             {
@@ -201,7 +201,7 @@ namespace RALNOLIO.Multitouch.Client
         }
 
 
-        private void ReceiveSocketString(IAsyncResult ar)
+        private static void ReceiveSocketString(IAsyncResult ar)
         {
             StateObject state = (StateObject)ar.AsyncState;
             Socket client = state.workSocket;
@@ -220,7 +220,7 @@ namespace RALNOLIO.Multitouch.Client
             }
         }
 
-        private void ReceiveDataCallback(IAsyncResult ar)
+        private static void ReceiveDataCallback(IAsyncResult ar)
         {
             ReceiveSocketString(ar);
             ParseDataCallback(ParseTouchData);
@@ -240,11 +240,11 @@ namespace RALNOLIO.Multitouch.Client
         /// <summary>
         /// Splits dataStr at each NUL and hands every message that parses as XML to the callback.
         /// </summary>
-        internal void ParseDataCallback(ZeroParamHandler parseCallBack)
+        internal static void ParseDataCallback(ZeroParamHandler parseCallBack)
         {
-            if (!string.IsNullOrEmpty(this.dataStr))
+            if (!string.IsNullOrEmpty(dataStr))
             {
-                this.LastDataTimeStamp = TouchUtil.GetTimer();
+                LastDataTimeStamp = TouchUtil.GetTimer();
 
                 int msgEnd = dataStr.IndexOf('\0');
 
@@ -293,7 +293,7 @@ namespace RALNOLIO.Multitouch.Client
             }
         }
 
-        private void ParserServerInfor()
+        private static void ParserServerInfor()
         {
             MTSocketServer.ParserXml2ServerInfor(xml);
         }
@@ -302,7 +302,7 @@ namespace RALNOLIO.Multitouch.Client
         /// Updates raw blobs from a "frame" message. Each property array is ordered as id, action,
         /// x, y, w, h. The changes are then pushed to the UI thread.
         /// </summary>
-        internal void ParseTouchData()
+        internal static void ParseTouchData()
         {
             XmlNodeList clist = xml.ChildNodes;
             int touchDataCount = 0;
@@ -329,7 +329,7 @@ namespace RALNOLIO.Multitouch.Client
                                 // Only legal transitions are accepted: after DOWN or MOVE comes
                                 // MOVE or UP, and after UP only DOWN. Repeats and out-of-order
                                 // actions are dropped.
-                                if (CheckAction(blobAction, this.rawTouchBlobs[setid].action))
+                                if (CheckAction(blobAction, rawTouchBlobs[setid].action))
                                 {
                                     rawTouchBlobs[setid].action = blobAction;
                                     rawTouchBlobs[setid].x = int.Parse(argList[2].InnerText);
@@ -382,7 +382,7 @@ namespace RALNOLIO.Multitouch.Client
 
         }
         //为确保最后的数据更新，事实上只需要在最后OnTouchEnter执行一次
-        internal void ClearAllBlobs()
+        internal static void ClearAllBlobs()
         {
             // Forces an UP for every touch not already up, so the app sees every press released.
             MultiTouch.mainWinRef.Dispatcher.Invoke(DispatcherPriority.Input,
@@ -390,10 +390,10 @@ namespace RALNOLIO.Multitouch.Client
                              {
                                  for (int ib = 0; ib < 32; ib++)
                                  {
-                                     if (rawTouchBlobs[ib].action != (int)TouchAction.UP)
+                                     if (rawTouchBlobs[ib].action != (int)TouchAction.TouchUp)
                                      {
                                          rawTouchBlobs[ib].isNewAction = false;
-                                         rawTouchBlobs[ib].action = (int)TouchAction.UP;
+                                         rawTouchBlobs[ib].action = (int)TouchAction.TouchUp;
                                          TouchEntry.UpdateTouchEntry(rawTouchBlobs[ib].id,
                                              (TouchAction)rawTouchBlobs[ib].action,
                                              rawTouchBlobs[ib].x,
@@ -407,26 +407,26 @@ namespace RALNOLIO.Multitouch.Client
 
                              }));
         }
-        private bool CheckAction(int action, int lastAction)
+        private static bool CheckAction(int action, int lastAction)
         {
             switch (lastAction)
             {
-                case (int)TouchAction.DOWN:
-                    return action == (int)TouchAction.MOVE || action == (int)TouchAction.UP;         //down: move or up
-                case (int)TouchAction.MOVE:
-                    return action == (int)TouchAction.MOVE || action == (int)TouchAction.UP;
-                case (int)TouchAction.UP:
-                    return action == (int)TouchAction.DOWN;
+                case (int)TouchAction.TouchDown:
+                    return action == (int)TouchAction.TouchMove || action == (int)TouchAction.TouchUp;         //down: move or up
+                case (int)TouchAction.TouchMove:
+                    return action == (int)TouchAction.TouchMove || action == (int)TouchAction.TouchUp;
+                case (int)TouchAction.TouchUp:
+                    return action == (int)TouchAction.TouchDown;
                 default:
                     return false;//error
             }
         }
 
-        public void Close()
+        public static void Close()
         {
             try
             {
-                this.sock.Close();
+                sock.Close();
                 sock = null;
             }
             catch (Exception)

@@ -7,7 +7,7 @@ namespace RALNOLIO.Multitouch
    /// Replays input values from a buffer, so output trails input by several samples and is smoothed
    /// into straight ramps.
    /// </summary>
-   class InertialSmoothor
+   class Smoothor
     {
         const int MaxValueListLen = 10;
         int HalfValueListLen = MaxValueListLen / 2;
@@ -22,7 +22,7 @@ namespace RALNOLIO.Multitouch
         List<double> ValueList;
         int currValueIdx;
 
-        public InertialSmoothor()
+        public Smoothor()
         {
             _lastValue = 0;
             ValueList = new List<double>();

@@ -1,0 +1,153 @@
+using System;
+using System.Windows;
+using Xunit;
+
+namespace RALNOLIO.Multitouch.Tests
+{
+    public class ManipulatorMathTests
+    {
+        static readonly Rect Bound = new Rect(0, 0, 100, 50);
+
+        [Theory]
+        [InlineData(50, 25, -100, 0, 0, 25)]      // left edge
+        [InlineData(50, 25, 100, 20, 100, 35)]    // right edge
+        [InlineData(50, 25, 10, -50, 55, 0)]      // top edge
+        [InlineData(50, 25, -20, 50, 40, 50)]     // bottom edge
+        [InlineData(90, 40, 40, 40, 100, 50)]     // the corner, through both edges at once
+        public void VectorCrossingRect_GivesThePointWhereTheMoveLeaves(double x, double y, double dx, double dy, double crossX, double crossY)
+        {
+            Point? cross = TouchUtil.vectorCrossingRect(new Point(x, y), new Vector(dx, dy), Bound);
+
+            Assert.Equal(new Point(crossX, crossY), cross);
+        }
+
+        [Fact]
+        public void VectorCrossingRect_IsNullForAMoveThatCrossesNoEdge()
+        {
+            Assert.Null(TouchUtil.vectorCrossingRect(new Point(50, 25), new Vector(10, 10), Bound));
+            Assert.Null(TouchUtil.vectorCrossingRect(new Point(150, 25), new Vector(10, 0), Bound));
+        }
+
+        [Fact]
+        public void Smoothor_ReplaysItsInputAsEvenRamps()
+        {
+            var smoothor = new Smoothor();
+            smoothor.init(0);
+            var output = new double[10];
+            for (int i = 0; i < 10; i++)
+            {
+                smoothor.smooth(i * 10);
+                output[i] = smoothor.currValue;
+            }
+
+            // Five samples of delay, then 10..50 replayed as the ramp 10, 18, 26, 34.
+            Assert.Equal(new double[] { 0, 0, 0, 0, 0, 10, 10, 18, 26, 34 }, output);
+        }
+
+        [Fact]
+        public void Smoothor_InitForgetsWhatCameBefore()
+        {
+            var smoothor = new Smoothor();
+            for (int i = 0; i < 8; i++)
+            {
+                smoothor.smooth(i * 10);
+            }
+
+            smoothor.init(5);
+            Assert.Equal(5, smoothor.currValue);
+            smoothor.smooth(100);
+            Assert.Equal(100, smoothor.currValue);
+        }
+
+        [Fact]
+        public void DSRInertia_SingleDragStartsFromTheLargestMoveAndDampsUntilItStops()
+        {
+            var inertia = new DSRInertia();
+            inertia.Init();
+            inertia.updateFrame(10, new Vector(1, 0), 0, 0, 1);
+            inertia.updateFrame(11, new Vector(5, 0), 0, 0, 1);
+            inertia.updateFrame(12, new Vector(2, 0), 0, 0, 1);
+
+            inertia.calculateFrame(13);
+            Assert.True(inertia.isValidFrame);
+            Assert.Equal(new Vector(5, 0), inertia.translate);
+
+            // 5 * 0.9^n falls under the stop threshold of 1 at n = 16.
+            int frames = 0;
+            double expected = 5;
+            for (long frame = 14; ; frame++)
+            {
+                inertia.calculateFrame(frame);
+                expected *= 0.9;
+                Assert.Equal(expected, inertia.translate.X, 10);
+                if (!inertia.isValidFrame)
+                {
+                    break;
+                }
+                frames++;
+            }
+            Assert.Equal(15, frames);
+        }
+
+        [Fact]
+        public void DSRInertia_MultiTouchStartsFromTheSmallestMoveAndTheAverageScaleAndRotation()
+        {
+            var inertia = new DSRInertia();
+            inertia.Init();
+            inertia.updateFrame(10, new Vector(3, 0), 0.1, 0.02, 2);
+            inertia.updateFrame(11, new Vector(1, 0), 0.3, 0.04, 2);
+            inertia.updateFrame(12, new Vector(2, 0), 0.2, 0.06, 1);
+
+            inertia.calculateFrame(13);
+
+            Assert.True(inertia.isValidFrame);
+            Assert.Equal(new Vector(1, 0), inertia.translate);
+            Assert.Equal(0.2, inertia.scale, 10);
+            Assert.Equal(0.04, inertia.rotate, 10);
+        }
+
+        [Fact]
+        public void DSRInertia_StartsNothingMoreThanFourFramesAfterTheLastSample()
+        {
+            var onTime = new DSRInertia();
+            onTime.Init();
+            onTime.updateFrame(10, new Vector(5, 0), 0, 0, 1);
+            onTime.calculateFrame(14);
+            Assert.True(onTime.isValidFrame);
+
+            var late = new DSRInertia();
+            late.Init();
+            late.updateFrame(10, new Vector(5, 0), 0, 0, 1);
+            late.calculateFrame(15);
+            Assert.False(late.isValidFrame);
+            Assert.Equal(new Vector(0, 0), late.translate);
+        }
+
+        [Theory]
+        [InlineData(1, 0, Direction.RIGHT)]
+        [InlineData(1, 1, Direction.DOWNRIGHT)]
+        [InlineData(0, 1, Direction.DOWN)]
+        [InlineData(-1, 1, Direction.DOWNLEFT)]
+        [InlineData(1, -1, Direction.UPRIGHT)]
+        [InlineData(0, -1, Direction.UP)]
+        [InlineData(-1, -1, Direction.UPLEFT)]
+        [InlineData(-1, 0, Direction.LEFT)]
+        [InlineData(-1, 0.01, Direction.LEFT)]    // just under +180 degrees
+        [InlineData(-1, -0.01, Direction.LEFT)]   // just over -180 degrees
+        [InlineData(1, 0.4, Direction.RIGHT)]     // 21.8 degrees, inside RIGHT's sector
+        [InlineData(1, 0.42, Direction.DOWNRIGHT)] // 22.8 degrees, past it
+        public void Cal8Direction_PicksTheFortyFiveDegreeSector(double x, double y, Direction direction)
+        {
+            Assert.Equal(direction, TouchUtil.Cal8Direction(new Vector(x, y)));
+        }
+
+        [Fact]
+        public void RadianBetween_ClampsRoundingPastOne()
+        {
+            // Normalizing these gives a dot product a hair past 1 or -1, where Acos alone is NaN.
+            Assert.Equal(0, TouchUtil.RadianBetween(new Vector(0.1, 1.1), new Vector(0.1, 1.1)), 6);
+            Assert.Equal(Math.PI, TouchUtil.RadianBetween(new Vector(0.1, 1.1), new Vector(-0.1, -1.1)), 6);
+            Assert.Equal(Math.PI / 2, TouchUtil.RadianBetween(new Vector(3, 0), new Vector(0, 2)), 10);
+        }
+    }
+}
