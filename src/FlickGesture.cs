@@ -56,7 +56,7 @@ namespace RALNOLIO.Multitouch
         private Rect LastFrameRect;
 
         /// <summary>
-        /// Fingers down within DownDurationInFrame, the ones the flick is made of
+        /// Fingers down within DownDurationInFrame, the ones the flick is made of.
         /// </summary>
         private int DownTouchCount;
         /// <summary>
