@@ -273,8 +273,8 @@ namespace RALNOLIO.Multitouch
         /// </summary>
         internal virtual void ScaleRotateOnFrame(BlobInfo bi0, BlobInfo bi1, Int64 frameID)
         {
-            Point pt0 = this.CanvasParent.PointFromScreen(bi0.Center);
-            Point pt1 = this.CanvasParent.PointFromScreen(bi1.Center);
+            Point pt0 = bi0.Center;
+            Point pt1 = bi1.Center;
 
             if (bi0.IsMoving && bi1.IsMoving)
             {
@@ -400,8 +400,8 @@ namespace RALNOLIO.Multitouch
         }
 
         /// <summary>
-        /// Records the start distance and angle between the touches, and their midpoint in both
-        /// Canvas and element coordinates.
+        /// Records the start distance and angle between the touches, and their midpoint as a touch
+        /// point and in element coordinates.
         /// </summary>
         internal void OnScaleRotateBegin(Point pt0, Point pt1)
         {

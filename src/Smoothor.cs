@@ -40,9 +40,10 @@ namespace RALNOLIO.Multitouch
         }
 
         /// <summary>
-        /// The first value after init fills five slots. When the read index reaches six, the oldest
+        /// The first value after init fills five slots. When the read index reaches five, the oldest
         /// five are dropped and the next five are rewritten as an even ramp: 0,10,20,30,40 becomes
-        /// 0,8,16,24,32, step (40-0)/5.
+        /// 0,8,16,24,32, step (40-0)/5. Each cycle takes five values and gives five, so the output
+        /// trails the input by four.
         /// </summary>
         public void smooth(double value)
         {
@@ -59,7 +60,7 @@ namespace RALNOLIO.Multitouch
             {
                 ValueList.Add(value);
             }
-            if (currValueIdx == HalfValueListLen+1)
+            if (currValueIdx == HalfValueListLen)
             {
                 ValueList.RemoveRange(0, HalfValueListLen);
                 double first = ValueList[0];

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using Xunit;
 
@@ -33,15 +34,19 @@ namespace RALNOLIO.Multitouch.Tests
         {
             var smoothor = new Smoothor();
             smoothor.init(0);
-            var output = new double[10];
-            for (int i = 0; i < 10; i++)
+            var output = new double[200];
+            for (int i = 0; i < 200; i++)
             {
                 smoothor.smooth(i * 10);
                 output[i] = smoothor.currValue;
             }
 
-            // Five samples of delay, then 10..50 replayed as the ramp 10, 18, 26, 34.
-            Assert.Equal(new double[] { 0, 0, 0, 0, 0, 10, 10, 18, 26, 34 }, output);
+            // Five samples of delay, then 10..50 replayed as the ramp 10, 18, 26, 34, 42.
+            Assert.Equal(new double[] { 0, 0, 0, 0, 0, 10, 18, 26, 34, 42 }, output.Take(10));
+            // Each cycle starts four samples behind its input, at the first cycle as after the
+            // fortieth: the lag does not grow.
+            Assert.Equal(40, 50 - output[5]);
+            Assert.Equal(40, 1950 - output[195]);
         }
 
         [Fact]
