@@ -12,7 +12,13 @@ namespace RALNOLIO.Multitouch.Controls.Primitives
         /// 創建 TouchRepeatButton 元素適配器。
         /// </summary>
         /// <param name="elementAdapted">觸控RepeatButton元素適配器。</param>
-        public TouchRepeatButtonAdapter(TouchRepeatButton elementAdapted) : base(elementAdapted) { }
+        public TouchRepeatButtonAdapter(TouchRepeatButton elementAdapted) : base(elementAdapted)
+        {
+            // RepeatButton's own timer repeats Click while the button is pressed: it runs from the
+            // first finger down to the last finger up.
+            MultiTouch.EnableGesture(elementAdapted, new TouchStartGesture(), new GestureHandler((sender, e) => StartTimerHack()));
+            MultiTouch.EnableGesture(elementAdapted, new TouchEndGesture(), new GestureHandler((sender, e) => StopTimerHack()));
+        }
 
 
         #region === Hack ===
