@@ -22,6 +22,8 @@ namespace RALNOLIO.Multitouch.Controls
         static TouchScrollViewer()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(TouchScrollViewer), new FrameworkPropertyMetadata(typeof(TouchScrollViewer)));
+            IsInputOverProperty = DependencyProperty.Register("IsInputOver", typeof(bool), typeof(TouchScrollViewer),
+                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.None, null));
         }
 
         #region IsInputOver

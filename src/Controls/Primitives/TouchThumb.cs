@@ -17,19 +17,43 @@ namespace RALNOLIO.Multitouch.Controls.Primitives
 
         static TouchThumb()
         {
-           
+            IsInputOverProperty = DependencyProperty.Register("IsInputOver", typeof(bool), typeof(TouchThumb),
+                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.None, null));
+            IsTouchDraggingPropertyKey = DependencyProperty.RegisterReadOnly("IsTouchDragging", typeof(bool), typeof(TouchThumb),
+                new FrameworkPropertyMetadata(false, new PropertyChangedCallback(OnIsTouchDraggingPropertyChanged)));
+            IsTouchDraggingProperty = IsTouchDraggingPropertyKey.DependencyProperty;
+            IsTouchRotatingPropertyKey = DependencyProperty.RegisterReadOnly("IsTouchRotating", typeof(bool), typeof(TouchThumb),
+                new FrameworkPropertyMetadata(false, new PropertyChangedCallback(OnIsTouchRotatingPropertyChanged)));
+            IsTouchRotatingProperty = IsTouchRotatingPropertyKey.DependencyProperty;
+            IsTouchScalingPropertyKey = DependencyProperty.RegisterReadOnly("IsTouchScaling", typeof(bool), typeof(TouchThumb),
+                new FrameworkPropertyMetadata(false, new PropertyChangedCallback(OnIsTouchScalingPropertyChanged)));
+            IsTouchScalingProperty = IsTouchScalingPropertyKey.DependencyProperty;
+
+            TouchDragStartedEvent = RegisterEvent("TouchDragStarted", typeof(DragHandler));
+            TouchDragDeltaEvent = RegisterEvent("TouchDragDelta", typeof(DragHandler));
+            TouchDragCompletedEvent = RegisterEvent("TouchDragCompleted", typeof(DragHandler));
+            TouchRotateStartedEvent = RegisterEvent("TouchRotateStarted", typeof(RotateHandler));
+            TouchRotateDeltaEvent = RegisterEvent("TouchRotateDelta", typeof(RotateHandler));
+            TouchRotateCompletedEvent = RegisterEvent("TouchRotateCompleted", typeof(RotateHandler));
+            TouchScaleStartedEvent = RegisterEvent("TouchScaleStarted", typeof(ZoomHandler));
+            TouchScaleDeltaEvent = RegisterEvent("TouchScaleDelta", typeof(ZoomHandler));
+            TouchScaleCompletedEvent = RegisterEvent("TouchScaleCompleted", typeof(ZoomHandler));
+        }
+
+        private static RoutedEvent RegisterEvent(string name, System.Type handlerType)
+        {
+            return EventManager.RegisterRoutedEvent(name, RoutingStrategy.Bubble, handlerType, typeof(TouchThumb));
         }
         
         #region WPF 4 compatibility
         /// <summary>
-        /// These keys, and the drag, rotate and scale keys and routed events below, are declared
-        /// with no initializer, and the empty static constructor leaves them null.
+        /// Registered in the static constructor, with the drag, rotate and scale properties and
+        /// routed events below. IsInputOver is a plain property; its key stays unused.
         /// </summary>
         private static readonly DependencyPropertyKey IsInputOverPropertyKey;
         public static readonly DependencyProperty IsInputOverProperty;
         /// <summary>
-        /// The getter and setter use IsInputOverProperty directly, so they depend on that field
-        /// being registered.
+        /// The getter and setter use IsInputOverProperty directly.
         /// </summary>
         public bool IsInputOver
         {
@@ -88,8 +112,7 @@ namespace RALNOLIO.Multitouch.Controls.Primitives
         #region IsTouchDragging
 
         /// <summary>
-        /// The public setter writes through IsTouchDraggingPropertyKey, so the key must be
-        /// registered before this property is used.
+        /// The public setter writes through IsTouchDraggingPropertyKey.
         /// </summary>
         public bool IsTouchDragging
         {

@@ -18,6 +18,7 @@ namespace RALNOLIO.Multitouch.Controls.Primitives
         private double _newOffsetX;
         private double _newOffsetY;
         private double _motionSpeed;
+        private double _startDist;
         private Int64 _lastetTickMotionSpeed;
 
         public TouchThumbAdapter(TouchThumb elementAdapted)
@@ -36,6 +37,60 @@ namespace RALNOLIO.Multitouch.Controls.Primitives
         {
             _allowRotate = allowRotate;
             _allowScale = allowScale;
+            MultiTouch.EnableGesture(elementAdapted, new DragMoveGesture(), new DragHandler(OnDragMove));
+            if (_allowRotate)
+            {
+                MultiTouch.EnableGesture(elementAdapted, new RotateGesture(), new RotateHandler(OnRotate));
+            }
+            if (_allowScale)
+            {
+                MultiTouch.EnableGesture(elementAdapted, new DualMoveGesture(), new GestureHandler(OnDualMove));
+            }
+        }
+
+        /// <summary>
+        /// The gesture's Begin, Progress and End as the thumb's Started, Delta and Completed.
+        /// </summary>
+        private static RoutedEvent StateEvent(GestureState state, RoutedEvent started, RoutedEvent delta, RoutedEvent completed)
+        {
+            switch (state)
+            {
+                case GestureState.Begin: return started;
+                case GestureState.End: return completed;
+                default: return delta;
+            }
+        }
+
+        private void OnDragMove(object sender, DragMoveEventArgs e)
+        {
+            TouchElement.IsTouchDragging = e.GestureState != GestureState.End;
+            TouchElement.RaiseEvent(new DragMoveEventArgs(StateEvent(e.GestureState, TouchThumb.TouchDragStartedEvent,
+                TouchThumb.TouchDragDeltaEvent, TouchThumb.TouchDragCompletedEvent), e.X, e.Y, e.TotalVector, e.DeltaVector));
+        }
+
+        private void OnRotate(object sender, RotateEventArgs e)
+        {
+            TouchElement.IsTouchRotating = e.GestureState != GestureState.End;
+            TouchElement.RaiseEvent(new RotateEventArgs(StateEvent(e.GestureState, TouchThumb.TouchRotateStartedEvent,
+                TouchThumb.TouchRotateDeltaEvent, TouchThumb.TouchRotateCompletedEvent), e.X, e.Y, e.TotalAngle, e.DeltaAngle));
+        }
+
+        /// <summary>
+        /// The scale is the fingers' distance over their distance at Begin; its delta is the
+        /// change since the event before.
+        /// </summary>
+        private void OnDualMove(object sender, GestureEventArgs e)
+        {
+            if (e.GestureState == GestureState.Begin)
+            {
+                _startDist = e.TouchDist;
+                _latestScale = 1;
+            }
+            _newScale = e.TouchDist / _startDist;
+            TouchElement.IsTouchScaling = e.GestureState != GestureState.End;
+            TouchElement.RaiseEvent(new ZoomEventArgs(StateEvent(e.GestureState, TouchThumb.TouchScaleStartedEvent,
+                TouchThumb.TouchScaleDeltaEvent, TouchThumb.TouchScaleCompletedEvent), e.X, e.Y, _newScale, _newScale / _latestScale));
+            _latestScale = _newScale;
         }
 
     }
