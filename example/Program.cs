@@ -53,7 +53,19 @@ namespace RALNOLIO.Multitouch.Example
             root.Children.Add(layout);
             root.Children.Add(TouchViewer.Instance);
 
-            var window = new ITableWindow { Title = "RALNOLIO.Multitouch example", Width = 900, Height = 600, Content = root };
+            // Touches are mapped to the window by its Left and Top, so it lies borderless at the
+            // screen's top-left, as a table program's does.
+            var window = new ITableWindow
+            {
+                Title = "RALNOLIO.Multitouch example",
+                WindowStyle = WindowStyle.None,
+                ResizeMode = ResizeMode.NoResize,
+                Left = 0,
+                Top = 0,
+                Width = SystemParameters.PrimaryScreenWidth,
+                Height = SystemParameters.PrimaryScreenHeight,
+                Content = root
+            };
             app.Run(window);
         }
     }
