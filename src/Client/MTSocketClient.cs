@@ -38,6 +38,12 @@ namespace RALNOLIO.Multitouch.Client
         static ManualResetEvent sendDone = new ManualResetEvent(false);
 
         internal static double LastDataTimeStamp = 0;
+
+        /// <summary>
+        /// Raw blobs marked new and not yet sent, counted across a malformed frame until the next
+        /// good frame sends them.
+        /// </summary>
+        static int touchDataCount = 0;
        
         static MTSocketClient()
         {
@@ -91,6 +97,11 @@ namespace RALNOLIO.Multitouch.Client
             }
             catch (Exception)
             {
+                //not connectable, notify the owner.
+                if (null != ConnectFailCallBack)
+                {
+                    ConnectFailCallBack();
+                }
             }
 
         }
@@ -201,13 +212,17 @@ namespace RALNOLIO.Multitouch.Client
         }
 
 
-        private static void ReceiveSocketString(IAsyncResult ar)
+        /// <summary>
+        /// Returns the number of bytes read: zero when the peer has closed or the read failed.
+        /// </summary>
+        private static int ReceiveSocketString(IAsyncResult ar)
         {
             StateObject state = (StateObject)ar.AsyncState;
             Socket client = state.workSocket;
+            int dataReadLen = 0;
             try
             {
-                int dataReadLen = client.EndReceive(ar);
+                dataReadLen = client.EndReceive(ar);
 
                 // A read of zero bytes means the peer closed, and nothing is appended.
                 if (dataReadLen > 0)
@@ -218,18 +233,21 @@ namespace RALNOLIO.Multitouch.Client
             catch (Exception)
             {
             }
+            return dataReadLen;
         }
 
         private static void ReceiveDataCallback(IAsyncResult ar)
         {
-            ReceiveSocketString(ar);
+            int dataReadLen = ReceiveSocketString(ar);
             ParseDataCallback(ParseTouchData);
             try
             {
                 StateObject state = (StateObject)ar.AsyncState;
                 Socket client = state.workSocket;
-                // Re-arms the read even after a zero-byte read or an error.
-                client.BeginReceive(state.buffer, 0, 1024, 0,
+                // A zero-byte read or an error ends the reading, since the server has gone; the
+                // frame loop then clears the touches left down.
+                if (dataReadLen > 0)
+                    client.BeginReceive(state.buffer, 0, 1024, 0,
                                                 new AsyncCallback(ReceiveDataCallback), state);
             }
             catch (Exception)
@@ -248,9 +266,8 @@ namespace RALNOLIO.Multitouch.Client
 
                 int msgEnd = dataStr.IndexOf('\0');
 
-                // Stops when the next NUL is at index 0, so an empty message at the front stays in
-                // the buffer and blocks later messages.
-                while (msgEnd > 0)
+                // An empty message, a NUL at index 0, fails to load and is dropped like a bad one.
+                while (msgEnd >= 0)
                 {
                     string xmlMsg = dataStr.Substring(0, msgEnd);
                     bool xmlMsgLoaded = true;
@@ -305,15 +322,15 @@ namespace RALNOLIO.Multitouch.Client
         internal static void ParseTouchData()
         {
             XmlNodeList clist = xml.ChildNodes;
-            int touchDataCount = 0;
             for (int i = 0; i < clist.Count; i++)
             {
                 XmlNode cNode = clist.Item(i);
-                if ((cNode.Attributes["name"] != null) && (cNode.Attributes["name"].Value == "frame"))
+                // A declaration or comment node has no attributes and is passed over.
+                if ((cNode.Attributes != null) && (cNode.Attributes["name"] != null) && (cNode.Attributes["name"].Value == "frame"))
                 {
-                    XmlNodeList arglist = cNode.SelectNodes("arguments")[0].ChildNodes;
                     try
                     {
+                        XmlNodeList arglist = cNode.SelectNodes("arguments")[0].ChildNodes;
                         // The touch object is the third argument of the frame.
                         XmlNode objnode = arglist.Item(2);
                         XmlNodeList propList = objnode.SelectNodes("property");
@@ -346,8 +363,8 @@ namespace RALNOLIO.Multitouch.Client
                     }
                     catch (Exception)
                     {
-                        // A malformed frame skips dispatch entirely, so blobs already marked new
-                        // wait for the next good frame.
+                        // A malformed frame, or one without arguments, skips dispatch entirely, so
+                        // blobs already marked new wait for the next good frame.
                         continue;
                     }
                     // Invoke is synchronous and blocks the socket thread until the UI thread has
@@ -368,13 +385,14 @@ namespace RALNOLIO.Multitouch.Client
                                                        rawTouchBlobs[ib].w,
                                                        rawTouchBlobs[ib].h
                                                        );
-                                                   // Stops scanning once every blob updated in this
-                                                   // frame has been sent.
+                                                   // Stops scanning once every blob marked new has
+                                                   // been sent.
                                                    if (++count == touchDataCount)
                                                        break;
                                                }
                                            }
 
+                                           touchDataCount = 0;
                                            TouchEntry.OnTouchEnterFrame();
                                        }));
                 }

@@ -33,9 +33,8 @@ namespace RALNOLIO.Multitouch.Client
         }
 
         /// <summary>
-        /// Stores the reported version and picks the protocol. Only a major of at least 1 with a
-        /// minor above 8 selects Format0x0102; anything else sets isOldVersion and shows a blocking
-        /// message box.
+        /// Stores the reported version and picks the protocol. A version above 1.8 selects
+        /// Format0x0102; anything else sets isOldVersion and shows a blocking message box.
         /// </summary>
         internal static void InitVersion(int major, int minor, int release, int build,string buildDate)
         {
@@ -48,9 +47,8 @@ namespace RALNOLIO.Multitouch.Client
             
             isOldVersion = false;
             
-            // The minor is tested on its own, so 2.0 counts as old, because its minor 0 is not
-            // above 8.
-            if (_major >= 1 && _minor >8 )
+            // The minor counts only under major 1, so 2.0 is new.
+            if (_major > 1 || (_major == 1 && _minor > 8))
             {
                 MTSocketServer.protocolFormat = SocketProtocolFormat.Format0x0102;
             }
@@ -74,16 +72,12 @@ namespace RALNOLIO.Multitouch.Client
             for (int i = 0; i < clist.Count; i++)
             {
                 XmlNode cNode = clist.Item(i);
-                // The document node has no attributes, so this line throws if it reaches that
-                // node. This is why ParserXml2ServerInfor is only safe on an XmlDocument whose
-                // ChildNodes are elements.
-                if ((cNode.Attributes["name"] != null) && (cNode.Attributes["name"].Value == "version"))
+                // A declaration or comment node has no attributes and is passed over.
+                if ((cNode.Attributes != null) && (cNode.Attributes["name"] != null) && (cNode.Attributes["name"].Value == "version"))
                 {
-                    // This call throws if there is no arguments child, and that exception is
-                    // outside the try below.
-                    XmlNodeList arglist = cNode.SelectNodes("arguments")[0].ChildNodes;
                     try
                     {
+                        XmlNodeList arglist = cNode.SelectNodes("arguments")[0].ChildNodes;
                         int nMajor = int.Parse(arglist[0].InnerText);
                         int nMinor = int.Parse(arglist[1].InnerText);
                         int nRelease = int.Parse(arglist[2].InnerText);
@@ -93,8 +87,8 @@ namespace RALNOLIO.Multitouch.Client
                     }
                     catch
                     {
-                        // A missing or non-numeric field falls back to Format0 and leaves
-                        // isOldVersion unchanged.
+                        // A missing arguments element or a missing or non-numeric field falls back
+                        // to Format0 and leaves isOldVersion unchanged.
                         MTSocketServer.protocolFormat = SocketProtocolFormat.Format0;
                     }
                 }

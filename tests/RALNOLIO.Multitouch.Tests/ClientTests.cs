@@ -69,7 +69,8 @@ namespace RALNOLIO.Multitouch.Tests
             var parsed = new List<string>();
             ZeroParamHandler collect = () => parsed.Add(MTSocketClient.xml.DocumentElement.GetAttribute("name"));
 
-            MTSocketClient.dataStr = "<invoke name=\"a\"/>\0<invoke name=<\0<invoke name=\"b\"/>\0<invoke na";
+            // An empty message, a NUL right at the front, is dropped like a bad one.
+            MTSocketClient.dataStr = "\0<invoke name=\"a\"/>\0<invoke name=<\0\0<invoke name=\"b\"/>\0<invoke na";
             MTSocketClient.ParseDataCallback(collect);
             Assert.Equal(new[] { "a", "b" }, parsed);
             Assert.Equal("<invoke na", MTSocketClient.dataStr);
@@ -79,6 +80,18 @@ namespace RALNOLIO.Multitouch.Tests
             MTSocketClient.ParseDataCallback(collect);
             Assert.Equal(new[] { "a", "b", "c" }, parsed);
             Assert.Equal("", MTSocketClient.dataStr);
+        }
+
+        [Fact]
+        public void ParserXml2ServerInfor_PassesOverNodesWithoutAttributesAndFallsBackWithoutArguments()
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml("<?xml version=\"1.0\"?><!-- server --><invoke name=\"version\"/>");
+            MTSocketServer.protocolFormat = SocketProtocolFormat.Format1;
+
+            MTSocketServer.ParserXml2ServerInfor(xml);
+
+            Assert.Equal(SocketProtocolFormat.Format0, MTSocketServer.protocolFormat);
         }
 
         [Fact]
