@@ -54,16 +54,16 @@ namespace RALNOLIO.Multitouch
 
         public void smooth(IDragScaleRotate processor)
         {
-            // Vector is a struct, so vect is a copy of the processor's translate velocity.
+            // Vector is a struct, so vect is a copy of the processor's translate velocity and is
+            // written back whole.
             System.Windows.Vector vect = processor.translateVelocity;
             _translateXSmoother.smooth(vect.X);
             _translateYSmoother.smooth(vect.Y);
             _rotateSmoother.smooth(processor.angleVelocity);
 
-            // These two writes change only the local copy of the vector; only angleVelocity is
-            // written back to the processor.
             vect.X = smoothTranslatex;
             vect.Y = smoothTranslatey;
+            processor.translateVelocity = vect;
             processor.angleVelocity = smoothRotate;
         }
     }

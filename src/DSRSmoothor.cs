@@ -62,8 +62,8 @@ namespace RALNOLIO.Multitouch
         }
 
         /// <summary>
-        /// Runs the raw velocities through the filters and writes the smoothed scale and angle
-        /// velocities back onto the processor.
+        /// Runs the raw velocities through the filters and writes the smoothed translate, scale and
+        /// angle velocities back onto the processor.
         /// </summary>
         public void smooth(IDragScaleRotate processor)
         {
@@ -75,6 +75,7 @@ namespace RALNOLIO.Multitouch
             _rotateSmoother.smooth(processor.angleVelocity);
             translate.X = smoothTranslatex;
             translate.Y = smoothTranslatey;
+            processor.translateVelocity = translate;
             processor.scaleVelocity = smoothScale;
             processor.angleVelocity = smoothRotate;
         }

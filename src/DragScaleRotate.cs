@@ -25,7 +25,7 @@ namespace RALNOLIO.Multitouch
         /// Caps the per-frame rotation added during one-finger drag-rotate; the value is in the
         /// units Matrix.Rotate takes, i.e. degrees.
         /// </summary>
-        private const double maxDragRotateStepAngle = 0.1; // about 5 degree
+        private const double maxDragRotateStepAngle = 0.1 * RADIAN2DEGREEFACTOR; // 0.1 radian, about 5.7 degrees
 
         /// <summary>
         /// cache the parent of the control
@@ -657,8 +657,8 @@ namespace RALNOLIO.Multitouch
                 double nowAngle = Math.Atan2(pt1.Y - pt0.Y, pt1.X - pt0.X);
                 angle = nowAngle - _startAngle;
                 // Skips changes below the rotation dead band when scale is near 1, avoiding
-                // redraws from hand tremor.
-                if (Math.Abs(angle - currRotateAngle) < rotateIntervalAngle && TouchUtil.AreClose(scaleMul, 1))
+                // redraws from hand tremor. The angle is made absolute, like currRotateAngle.
+                if (Math.Abs(_startMatrixAngle + angle - currRotateAngle) < rotateIntervalAngle && TouchUtil.AreClose(scaleMul, 1))
                 {
                     return;
                 }

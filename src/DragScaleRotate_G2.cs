@@ -447,8 +447,9 @@ namespace RALNOLIO.Multitouch
 
             newAngle = a - _startAngle;
 
-            // Skips near-identical frames, so small jitter does not redraw.
-            if (Math.Abs(newAngle - currRotateAngle) < rotateIntervalAngle && (TouchUtil.AreClose(s, 1)))
+            // Skips near-identical frames, so small jitter does not redraw. The angle is made
+            // absolute, like currRotateAngle.
+            if (Math.Abs(_startMatrixAngle + newAngle - currRotateAngle) < rotateIntervalAngle && (TouchUtil.AreClose(s, 1)))
             {
                 return;
             }

@@ -27,8 +27,7 @@ namespace RALNOLIO.Multitouch
         /// </summary>
         const double MAX_INERTIA_ROTATE_ANGLE = 5 * Math.PI / 180;
         /// <summary>
-        /// Limit on translation speed for inertia in each axis, in pixels per frame. Only the
-        /// positive side is clamped.
+        /// Limit on translation speed for inertia in each axis, in pixels per frame, either way.
         /// </summary>
         const double MAX_INERTIA_TRANSLATE_DIST = 30d;
         
@@ -264,14 +263,14 @@ namespace RALNOLIO.Multitouch
             {
                 double deltaX = (double)UIObj.GetValue(Canvas.LeftProperty);
                 double deltaY = (double)UIObj.GetValue(Canvas.TopProperty);
-                // A position that was never set (NaN) adds no offset, but Left and Top are still
-                // set to 0 below.
-                if (!double.IsNaN(deltaX) && !double.IsNaN(deltaY))
+                // A position that was never set (NaN) adds no offset on its axis, and Left and Top
+                // are both set to 0 below.
+                if (!double.IsNaN(deltaX) || !double.IsNaN(deltaY))
                 {
                     // Moves Canvas.Left and Canvas.Top into the matrix, so from here on all
                     // movement lives in a single transform whose origin is the top left.
                     Matrix oldm = UIObj.RenderTransform.Value;
-                    oldm.Translate(deltaX, deltaY);
+                    oldm.Translate(double.IsNaN(deltaX) ? 0 : deltaX, double.IsNaN(deltaY) ? 0 : deltaY);
                     UIObj.RenderTransform = new MatrixTransform(oldm);
                 }
                 UIObj.SetValue(Canvas.LeftProperty, 0d);
@@ -317,6 +316,10 @@ namespace RALNOLIO.Multitouch
                             inertiaTranslateVelocity.X = MAX_INERTIA_TRANSLATE_DIST;
                         if (inertiaTranslateVelocity.Y > MAX_INERTIA_TRANSLATE_DIST)
                             inertiaTranslateVelocity.Y = MAX_INERTIA_TRANSLATE_DIST;
+                        if (inertiaTranslateVelocity.X < -MAX_INERTIA_TRANSLATE_DIST)
+                            inertiaTranslateVelocity.X = -MAX_INERTIA_TRANSLATE_DIST;
+                        if (inertiaTranslateVelocity.Y < -MAX_INERTIA_TRANSLATE_DIST)
+                            inertiaTranslateVelocity.Y = -MAX_INERTIA_TRANSLATE_DIST;
                     }
 
                     if (IsRotatable)
@@ -327,6 +330,8 @@ namespace RALNOLIO.Multitouch
                         inertiaAngleVelocity = _processor.AngleVelocity == 0 ? inertiaAngleVelocity * _angleDamping : _processor.AngleVelocity;
                         if (inertiaAngleVelocity > MAX_INERTIA_ROTATE_ANGLE)
                             inertiaAngleVelocity = MAX_INERTIA_ROTATE_ANGLE;
+                        if (inertiaAngleVelocity < -MAX_INERTIA_ROTATE_ANGLE)
+                            inertiaAngleVelocity = -MAX_INERTIA_ROTATE_ANGLE;
                     }
 
                     if (IsScaleable)
@@ -367,9 +372,9 @@ namespace RALNOLIO.Multitouch
                         return;
                     }
                     dragScaleRotate(lastCenter, inertiaTranslateVelocity, 1 + inertiaScaleVelocity, inertiaAngleVelocity, true);
-                    // Point? gives back a copy, so this Offset does not change lastCenter; inertia
-                    // keeps pivoting around the point where the touch was released.
-                    lastCenter.Value.Offset(inertiaTranslateVelocity.X, inertiaTranslateVelocity.Y);
+                    // The pivot moves with the element, so the next step turns and scales about
+                    // the same point of it.
+                    lastCenter = lastCenter.Value + inertiaTranslateVelocity;
                    
                     inertiaTranslateVelocity.X *= _translateDamping;
                     inertiaTranslateVelocity.Y *= _translateDamping;
@@ -413,6 +418,10 @@ namespace RALNOLIO.Multitouch
                             inertiaTranslateVelocity.X = MAX_INERTIA_TRANSLATE_DIST;
                         if (inertiaTranslateVelocity.Y > MAX_INERTIA_TRANSLATE_DIST)
                             inertiaTranslateVelocity.Y = MAX_INERTIA_TRANSLATE_DIST;
+                        if (inertiaTranslateVelocity.X < -MAX_INERTIA_TRANSLATE_DIST)
+                            inertiaTranslateVelocity.X = -MAX_INERTIA_TRANSLATE_DIST;
+                        if (inertiaTranslateVelocity.Y < -MAX_INERTIA_TRANSLATE_DIST)
+                            inertiaTranslateVelocity.Y = -MAX_INERTIA_TRANSLATE_DIST;
                     }
 
                     if (IsRotatable)
@@ -422,6 +431,8 @@ namespace RALNOLIO.Multitouch
                         inertiaAngleVelocity = _processor.AngleVelocity == 0 ? inertiaScaleVelocity * _angleDamping : _processor.AngleVelocity;
                         if (inertiaAngleVelocity > MAX_INERTIA_ROTATE_ANGLE)
                             inertiaAngleVelocity = MAX_INERTIA_ROTATE_ANGLE;
+                        if (inertiaAngleVelocity < -MAX_INERTIA_ROTATE_ANGLE)
+                            inertiaAngleVelocity = -MAX_INERTIA_ROTATE_ANGLE;
                     }
 
                     if (IsScaleable)
@@ -449,6 +460,8 @@ namespace RALNOLIO.Multitouch
         /// </summary>
         private void dragScaleRotate(Point? globalCt, Vector vect, double ratio, double angle,bool isInertia)
         {
+            // Transforms are only applied when the direct parent is a Canvas.
+            if (CanvasParent == null) return;
             Matrix matrix = UIObj.RenderTransform.Value;
 
             double tempAngle = TouchUtil.CalMatrixAngle(ref matrix);

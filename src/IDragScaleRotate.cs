@@ -7,7 +7,7 @@ namespace RALNOLIO.Multitouch
     /// </summary>
     public interface IDragScaleRotate
     {
-        Vector translateVelocity { get; }
+        Vector translateVelocity { get; set; }
         double scaleVelocity { get; set; }
         double angleVelocity { get; set; }
     }

@@ -91,9 +91,10 @@ namespace RALNOLIO.Multitouch
                         clockWise = (angle > lastRangeAngle);
 
                     //判断如果顺时针
-                    newAngle = angle;
-                    // Unwraps across the -PI/PI seam so the angle stays continuous. For example, a
-                    // raw 3.1 followed by -3.1 is taken as clockwise and becomes about 3.18.
+                    // Starts from the turn of angle nearest the last unwrapped angle, then unwraps
+                    // across the -PI/PI seam so the angle stays continuous. For example, a raw 3.1
+                    // followed by -3.1 is taken as clockwise and becomes about 3.18.
+                    newAngle = angle + 2 * Math.PI * Math.Round((lastRotateAngle - angle) / (2 * Math.PI));
                     if (clockWise)
                     {
                         //判断若超出，增大，直到扭回范围内

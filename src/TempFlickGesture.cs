@@ -136,8 +136,8 @@ namespace RALNOLIO.Multitouch
                 {
                     isSequentialUp = isSequentialUp
                         && (e.FrameID - lastUpFrame <= this.DelayRecognizeFrameCount);
-                    if (sequentialUpCount > 1)
-                        CalAverageCenterPoint(ref this.sequentialUpPt, new Point(e.X, e.Y), this.sequentialUpCount);
+                    // This release is the (sequentialUpCount + 1)th of the sequence.
+                    CalAverageCenterPoint(ref this.sequentialUpPt, new Point(e.X, e.Y), this.sequentialUpCount + 1);
                 }
                 sequentialUpCount++;
             }
@@ -148,9 +148,9 @@ namespace RALNOLIO.Multitouch
             {
                 Vector pointVector = Point.Subtract(sequentialUpPt, sequentialDownPt);
                 Int64 time = lastUpTime - lastDownTime;
-                // Only the distance is checked here. Velocity is distance over elapsed timer
-                // units. For example, 200 px right over 100 units gives (2, 0).
-                if (IsFlickDistOK(pointVector))
+                // Both the distance and the time are checked. Velocity is distance over elapsed
+                // timer units. For example, 200 px right over 100 units gives (2, 0).
+                if (IsFlickDistOK(pointVector) && IsFlickTimeOK(time))
                 {
                     evt = new FlickEventArgs(GestureEvent, sequentialUpPt.X, sequentialUpPt.Y,
                         new Vector(pointVector.X / time, pointVector.Y / time), this.sequentialUpCount);

@@ -91,12 +91,12 @@ namespace RALNOLIO.Multitouch
         }
 
         /// <summary>
-        /// Assumes a rotation-plus-uniform-scale matrix. The result is undefined when cos(radian)
-        /// is 0.
+        /// Assumes a rotation-plus-uniform-scale matrix, whose first row is (s cos, s sin), so
+        /// the scale holds at any angle, ninety degrees too.
         /// </summary>
         internal static double CalMatrixScaleX(ref Matrix m, double radian)
         {
-            return Math.Abs(m.M11 / Math.Cos(radian));
+            return Math.Abs(m.M11 * Math.Cos(radian) + m.M12 * Math.Sin(radian));
         }
 
         internal static double CalMatrixScaleY(ref Matrix m, double radian)
@@ -106,9 +106,8 @@ namespace RALNOLIO.Multitouch
 
         internal static double CalMatrixAngle(ref Matrix m)
         {
-            // Atan only covers the range -PI/2 to PI/2, so rotations beyond that are folded back.
-            // M11 being 0 gives plus or minus PI/2.
-            return Math.Atan(m.M12 / m.M11);
+            // The full range -PI to PI, so a rotation past ninety degrees keeps its quadrant.
+            return Math.Atan2(m.M12, m.M11);
         }
 
         internal static bool RectContainPoint(Rect rc, Point pt)

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows;
+using System.Windows.Media;
 using Xunit;
 
 namespace RALNOLIO.Multitouch.Tests
@@ -62,6 +63,55 @@ namespace RALNOLIO.Multitouch.Tests
             Assert.Equal(5, smoothor.currValue);
             smoothor.smooth(100);
             Assert.Equal(100, smoothor.currValue);
+        }
+
+        class Velocities : IDragScaleRotate
+        {
+            public Vector translateVelocity { get; set; }
+            public double scaleVelocity { get; set; }
+            public double angleVelocity { get; set; }
+        }
+
+        [Fact]
+        public void Smoothors_WriteTheSmoothedTranslationBackOntoTheProcessor()
+        {
+            var dsr = new DSRSmoothor();
+            var dr = new DRSmoothor();
+            dsr.Init();
+            dr.Init();
+            var a = new Velocities();
+            var b = new Velocities();
+            for (int i = 0; i < 6; i++)
+            {
+                a.translateVelocity = b.translateVelocity = new Vector(i * 10, i * 20);
+                a.angleVelocity = b.angleVelocity = i * 10;
+                dsr.smooth(a);
+                dr.smooth(b);
+            }
+
+            // The sixth input, (50, 100), comes out as the start of the next ramp, (10, 20).
+            Assert.Equal(new Vector(10, 20), a.translateVelocity);
+            Assert.Equal(10, a.angleVelocity);
+            Assert.Equal(new Vector(10, 20), b.translateVelocity);
+        }
+
+        [Theory]
+        [InlineData(90)]
+        [InlineData(120)]
+        public void CalMatrixAngleAndScaleX_ReadAnyRotationOfAUniformScale(double degrees)
+        {
+            var m = new Matrix(1, 0, 0, 1, 0, 0);
+            m.Scale(2, 2);
+            m.Rotate(degrees);
+            if (degrees == 90)
+            {
+                m.M11 = 0;    // as a transform built by hand holds it
+            }
+
+            double radian = TouchUtil.CalMatrixAngle(ref m);
+
+            Assert.Equal(degrees * Math.PI / 180, radian, 10);
+            Assert.Equal(2, TouchUtil.CalMatrixScaleX(ref m, radian), 10);
         }
 
         [Fact]
