@@ -147,18 +147,18 @@ namespace RALNOLIO.Multitouch
 
 
             // 求出縮放後的實際尺寸
-            double currV1 = UIObj.RenderSize.Width * beforeScaleX;
+            double scaledWidth = UIObj.RenderSize.Width * beforeScaleX;
             // The X scale is used for the height as well, so scaling is treated as uniform.
-            double currV2 = UIObj.RenderSize.Height * beforeScaleX;
+            double scaledHeight = UIObj.RenderSize.Height * beforeScaleX;
 
             // 求出中點全局坐標
-            Point currV3 = UIObj.PointToScreen(new Point(
+            Point screenCenter = UIObj.PointToScreen(new Point(
                 UIObj.RenderSize.Width / 2,
                 UIObj.RenderSize.Height / 2));
 
             // 編輯操作後物體的尺寸強制處理
-            CurrentScaleWidth = currV1 * ratio;
-            CurrentScaleHeight = currV2 * ratio;
+            CurrentScaleWidth = scaledWidth * ratio;
+            CurrentScaleHeight = scaledHeight * ratio;
             if(IsScaleable)// 啟用縮放
             {
                 // If either side would drop below the minimum, ratio is adjusted so the smaller
@@ -208,9 +208,9 @@ namespace RALNOLIO.Multitouch
                 // BoundRect is compared in screen coordinates.
                 if (BoundRect!=null)
                 {
-                    if (!TouchUtil.RectContainPoint(BoundRect.Value, new Point(currV3.X + vect.X, currV3.Y + vect.Y)))
+                    if (!TouchUtil.RectContainPoint(BoundRect.Value, new Point(screenCenter.X + vect.X, screenCenter.Y + vect.Y)))
                     {
-                        System.Nullable<Point> crossPoint = TouchUtil.vectorCrossingRect(currV3, vect, BoundRect.Value);
+                        System.Nullable<Point> crossPoint = TouchUtil.vectorCrossingRect(screenCenter, vect, BoundRect.Value);
                         if (!crossPoint.HasValue)
                         {
                             vect.X = 0;
@@ -218,8 +218,8 @@ namespace RALNOLIO.Multitouch
                         }
                         else
                         {
-                            vect.X = crossPoint.Value.X - currV3.X;
-                            vect.Y = crossPoint.Value.Y - currV3.Y;
+                            vect.X = crossPoint.Value.X - screenCenter.X;
+                            vect.Y = crossPoint.Value.Y - screenCenter.Y;
                         }
                     }
                 }

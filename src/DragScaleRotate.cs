@@ -702,26 +702,26 @@ namespace RALNOLIO.Multitouch
             double scaledHeight = obj.RenderSize.Height * _startScaleRatio;
             // Limits come from pixel sizes: e.g. 200 px wide at scale 1 with max 4096 allows about
             // 20.5 times.
-            double ceilScaleRatio1 = _scaleMaxSize / scaledWidth;
-            double floorScaleRatio1 = _scaleMinSize / scaledWidth;
-            double ceilScaleRatio2 = _scaleMaxSize / scaledHeight;
-            double floorScaleRatio2 = _scaleMinSize / scaledHeight;
+            double ceilWidthRatio = _scaleMaxSize / scaledWidth;
+            double floorWidthRatio = _scaleMinSize / scaledWidth;
+            double ceilHeightRatio = _scaleMaxSize / scaledHeight;
+            double floorHeightRatio = _scaleMinSize / scaledHeight;
 
             // Zero render size gives infinite ratios; these fallbacks allow 0.25 to 4 times
             // instead.
-            if (Double.IsInfinity(floorScaleRatio2))
-                floorScaleRatio2 = 0.25;
-            if (Double.IsInfinity(ceilScaleRatio2))
-                ceilScaleRatio2 = 4;
-            if (Double.IsInfinity(floorScaleRatio1))
-                floorScaleRatio1 = 0.25;
-            if (Double.IsInfinity(ceilScaleRatio1))
-                ceilScaleRatio1 = 4;
+            if (Double.IsInfinity(floorHeightRatio))
+                floorHeightRatio = 0.25;
+            if (Double.IsInfinity(ceilHeightRatio))
+                ceilHeightRatio = 4;
+            if (Double.IsInfinity(floorWidthRatio))
+                floorWidthRatio = 0.25;
+            if (Double.IsInfinity(ceilWidthRatio))
+                ceilWidthRatio = 4;
 
             // Strictest bound per axis wins: larger floor, smaller ceiling, so both width and
             // height stay within the size limits.
-            _scaleMinRatio = floorScaleRatio1 > floorScaleRatio2 ? floorScaleRatio1 : floorScaleRatio2;
-            _scaleMaxRatio = ceilScaleRatio1 > ceilScaleRatio2 ? ceilScaleRatio2 : ceilScaleRatio1;
+            _scaleMinRatio = floorWidthRatio > floorHeightRatio ? floorWidthRatio : floorHeightRatio;
+            _scaleMaxRatio = ceilWidthRatio > ceilHeightRatio ? ceilHeightRatio : ceilWidthRatio;
             #endregion
 
             //for resolve the offset of canvas

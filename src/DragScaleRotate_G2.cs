@@ -349,27 +349,27 @@ namespace RALNOLIO.Multitouch
 
             
 
-            double s0 = _scaleMaxSize / w;
-            double s1 = _scaleMinSize / w;
+            double ceilWidthRatio = _scaleMaxSize / w;
+            double floorWidthRatio = _scaleMinSize / w;
 
-            double s2 = _scaleMaxSize / h;
-            double s3 = _scaleMinSize / h;
+            double ceilHeightRatio = _scaleMaxSize / h;
+            double floorHeightRatio = _scaleMinSize / h;
 
             // A zero width or height divides to infinity, so fixed fallback ratios apply.
-            if (double.IsInfinity(s3))
-                s3 = 0.25;
+            if (double.IsInfinity(floorHeightRatio))
+                floorHeightRatio = 0.25;
 
-            if (double.IsInfinity(s2))
-                s2 = 4;
+            if (double.IsInfinity(ceilHeightRatio))
+                ceilHeightRatio = 4;
 
-            if (double.IsInfinity(s1))
-                s1 = 0.25;
+            if (double.IsInfinity(floorWidthRatio))
+                floorWidthRatio = 0.25;
 
-            if (double.IsInfinity(s0))
-                s0 = 4;
+            if (double.IsInfinity(ceilWidthRatio))
+                ceilWidthRatio = 4;
 
-            _scaleMinRatio = s1 > s3 ? s1 : s3;
-            _scaleMaxRatio = s0 > s2 ? s2 : s0;
+            _scaleMinRatio = floorWidthRatio > floorHeightRatio ? floorWidthRatio : floorHeightRatio;
+            _scaleMaxRatio = ceilWidthRatio > ceilHeightRatio ? ceilHeightRatio : ceilWidthRatio;
 
             // The element origin's screen position with the transform's own translation taken out.
             // OnScaleRotate subtracts this from the new offset.

@@ -15,7 +15,7 @@ namespace RALNOLIO.Multitouch
 
         Point? lastCenter;
         ManipulationProcessor _processor;
-        DSRInertia _intertia;
+        DSRInertia _inertia;
         DSRSmoothor _smoothor;
         Random rdm = new Random();
 
@@ -45,7 +45,7 @@ namespace RALNOLIO.Multitouch
         {
             _processor = new ManipulationProcessor(this);
             _smoothor = new DSRSmoothor();
-            _intertia = new DSRInertia();
+            _inertia = new DSRInertia();
             MaxTouchCount = 12;
             MinTouchCount = 1;
         }
@@ -62,7 +62,7 @@ namespace RALNOLIO.Multitouch
             base.InitManipulator();
             _processor.Init();
             _smoothor.Init();
-            _intertia.Init();
+            _inertia.Init();
             this.IsActive = true;
         }
 
@@ -80,10 +80,10 @@ namespace RALNOLIO.Multitouch
                 {
                     _smoothor.smooth(_processor);
                     lastCenter = _processor.lastCenter;
-                    // fisrt process DSR, judge is manipulated part, and then calculate the inertia
+                    // first process DSR, judge is manipulated part, and then calculate the inertia
                     // The returned offset, later will be used in inertia process
                     DragScaleRotate(_processor.lastCenter, _processor.translateVelocity, _processor.scaleVelocity + 1, _processor.angleVelocity, false);
-                    _intertia.updateFrame(frameID, _processor.translateVelocity, _processor.scaleVelocity, _processor.angleVelocity, count);
+                    _inertia.updateFrame(frameID, _processor.translateVelocity, _processor.scaleVelocity, _processor.angleVelocity, count);
                 }
             }
             else if (count == 0)
@@ -91,15 +91,15 @@ namespace RALNOLIO.Multitouch
                 if (this.IsInertiaEnabled)
                 {
                     // calculate the velocity from last frame
-                    _intertia.calculateFrame(frameID);
-                    if (_intertia.isValidFrame)
+                    _inertia.calculateFrame(frameID);
+                    if (_inertia.isValidFrame)
                     {
                         // hard code part, previous scale, rotate and translate values are discarded
-                        _intertia.translate = DragScaleRotate(lastCenter, _intertia.translate, 1 + _intertia.scale, _intertia.rotate, true);
+                        _inertia.translate = DragScaleRotate(lastCenter, _inertia.translate, 1 + _inertia.scale, _inertia.rotate, true);
                         // Moving lastCenter with each step keeps the next inertia step pivoting
                         // about the moved point.
                         Point center = lastCenter.Value;
-                        center.Offset(_intertia.translate.X, _intertia.translate.Y);
+                        center.Offset(_inertia.translate.X, _inertia.translate.Y);
                         lastCenter = center;
                     }
                     else

@@ -94,8 +94,8 @@ namespace RALNOLIO.Multitouch
         /// IsMoving and IsTimeSpanMoving start false; the internal setters let the library set them
         /// later.
         /// </summary>
-        internal TouchEventArgs(RoutedEvent routedEvent, Int32 id,double X, double centery, Int32 width, Int32 height )
-            : base(routedEvent, X, centery)
+        internal TouchEventArgs(RoutedEvent routedEvent, Int32 id,double centerx, double centery, Int32 width, Int32 height )
+            : base(routedEvent, centerx, centery)
         {
             TouchID = id;
             Width = width;

@@ -21,7 +21,7 @@ namespace RALNOLIO.Multitouch
 
 
         ManipulationProcessor _processor;
-        DSRInertia _intertia;
+        DSRInertia _inertia;
         DSRSmoothor _smoothor;
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace RALNOLIO.Multitouch
         {
             _processor = new ManipulationProcessor(this);
             _smoothor = new DSRSmoothor();
-            _intertia = new DSRInertia();
+            _inertia = new DSRInertia();
 
             MaxTouchCount = 12;
             MinTouchCount = 1;
@@ -81,7 +81,7 @@ namespace RALNOLIO.Multitouch
 
                     // Live velocities are fed to the inertia each frame so it can continue the
                     // motion once the touches lift.
-                    _intertia.updateFrame(frameID, _processor.translateVelocity,
+                    _inertia.updateFrame(frameID, _processor.translateVelocity,
                         _processor.scaleVelocity, _processor.angleVelocity, count);
                 }
             }
@@ -89,13 +89,13 @@ namespace RALNOLIO.Multitouch
             {
                 if (IsInertiaEnabled)
                 {
-                    _intertia.calculateFrame(frameID);
-                    if (_intertia.isValidFrame)
+                    _inertia.calculateFrame(frameID);
+                    if (_inertia.isValidFrame)
                     {
                         // Inertia turns about the center of the last processed frame, which is
                         // null if none was processed.
-                        DragScaleRotate(lastCenter, _intertia.translate,
-                            1 + _intertia.scale, _intertia.rotate, true);
+                        DragScaleRotate(lastCenter, _inertia.translate,
+                            1 + _inertia.scale, _inertia.rotate, true);
 
                     }
                     else

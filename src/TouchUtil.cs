@@ -78,9 +78,9 @@ namespace RALNOLIO.Multitouch
             {
                 return true;
             }
-            double num = value1 - value2;
+            double difference = value1 - value2;
             // Tolerance equals the Epsilon constant.
-            return (num < 1.53E-06) && (num > -1.53E-06);
+            return (difference < 1.53E-06) && (difference > -1.53E-06);
         }
 
         internal static Point Interpolate(Point pt1, Point pt2, double ratio)
@@ -160,19 +160,19 @@ namespace RALNOLIO.Multitouch
             v1.Normalize();
             v2.Normalize();
 
-            double num2 = (v1.X * v2.X) + (v1.Y * v2.Y);
+            double cosine = (v1.X * v2.X) + (v1.Y * v2.Y);
 
             // Clamped because rounding can push the dot product just past the range of Acos.
-            if (num2 > 1)
+            if (cosine > 1)
             {
-                num2 = 1;
+                cosine = 1;
             }
-            else if (num2 < -1)
+            else if (cosine < -1)
             {
-                num2 = -1;
+                cosine = -1;
             }
 
-            return Math.Acos(num2);
+            return Math.Acos(cosine);
         }
         #endregion
 
@@ -264,35 +264,35 @@ namespace RALNOLIO.Multitouch
         /// <returns></returns>
         public static Direction Cal8Direction(Vector vect)
         {
-            // Despite its name, this value is in degrees. Each sector is 45 degrees wide, centred
-            // on the axes and diagonals, and the range beyond 157.5 in either direction is LEFT.
-            double radian = Math.Atan2(vect.Y, vect.X) * RADIAN2DEGREEFACTOR;
+            // Each sector is 45 degrees wide, centred on the axes and diagonals, and the range
+            // beyond 157.5 in either direction is LEFT.
+            double degree = Math.Atan2(vect.Y, vect.X) * RADIAN2DEGREEFACTOR;
             Direction dir = Direction.UP;
-            if (radian > -22.5 && radian <= 22.5)
+            if (degree > -22.5 && degree <= 22.5)
             {
                 dir = Direction.RIGHT;
             }
-            else if (radian > 22.5 && radian <= (22.5 + 45.0))
+            else if (degree > 22.5 && degree <= (22.5 + 45.0))
             {
                 dir = Direction.DOWNRIGHT;
             }
-            else if (radian > (22.5 + 45.0) && radian <= (22.5 + 90.0))
+            else if (degree > (22.5 + 45.0) && degree <= (22.5 + 90.0))
             {
                 dir = Direction.DOWN;
             }
-            else if (radian > (22.5 + 90.0) && radian <= (22.5 + 135.0))
+            else if (degree > (22.5 + 90.0) && degree <= (22.5 + 135.0))
             {
                 dir = Direction.DOWNLEFT;
             }
-            else if (radian > -(22.5 + 45.0) && radian <= -22.5)
+            else if (degree > -(22.5 + 45.0) && degree <= -22.5)
             {
                 dir = Direction.UPRIGHT;
             }
-            else if (radian > -(22.5 + 90.0) && radian <= -(22.5 + 45.0))
+            else if (degree > -(22.5 + 90.0) && degree <= -(22.5 + 45.0))
             {
                 dir = Direction.UP;
             }
-            else if (radian > -(22.5 + 135.0) && radian <= -(22.5 + 90.0))
+            else if (degree > -(22.5 + 135.0) && degree <= -(22.5 + 90.0))
             {
                 dir = Direction.UPLEFT;
             }

@@ -19,7 +19,7 @@ namespace RALNOLIO.Multitouch.Controls.Primitives
         private double _newOffsetY;
         private double _motionSpeed;
         private double _startDist;
-        private Int64 _lastetTickMotionSpeed;
+        private Int64 _latestTickMotionSpeed;
 
         public TouchThumbAdapter(TouchThumb elementAdapted)
             : this(elementAdapted, true, true)
