@@ -166,16 +166,12 @@ namespace RALNOLIO.Multitouch
                 // of 120, ratio becomes 0.8 and the sizes become 160x120. The minimum is checked
                 // first, so it wins.
                 if (CurrentScaleWidth < scaleMinSize ||
-                CurrentScaleHeight < scaleMinSize ||
-                CurrentScaleWidth < scaleMinSize ||
                 CurrentScaleHeight < scaleMinSize)
                 {
                     double currMinV = Math.Min(CurrentScaleWidth, CurrentScaleHeight);
                     ratio *= scaleMinSize / currMinV;
                 }
                 else if (CurrentScaleWidth > scaleMaxSize ||
-                    CurrentScaleHeight > scaleMaxSize ||
-                    CurrentScaleWidth > scaleMaxSize ||
                     CurrentScaleHeight > scaleMaxSize)
                 {
                     // For example, width 4000 at ratio 1.5 gives 6000; with a maximum of 4096,
