@@ -186,7 +186,7 @@ namespace RALNOLIO.Multitouch
             touchIDs = new Collection<int>();
             currTouchBlobs = new Blob[33];
             lastTouchBlobs = new Blob[33];
-            for (int i = 0; i < 33; i++)
+            for (int i = 0; i < currTouchBlobs.Length; i++)
             {
                 currTouchBlobs[i] = null;
                 lastTouchBlobs[i] = null;

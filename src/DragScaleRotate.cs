@@ -57,7 +57,7 @@ namespace RALNOLIO.Multitouch
         /// <summary>
         /// current frameID of the last first finger down. for some anti-snake calculation
         /// </summary>
-        private long lastFirstDownFrame = -10000;
+        private long lastFirstDownFrame = INVALIDFRAME;
 
         /// <summary>
         /// Set by each touch move and cleared at the end of OnFrame, so transforms are applied at
@@ -94,27 +94,27 @@ namespace RALNOLIO.Multitouch
         /// <summary>
         /// frame of the last second finger down
         /// </summary>
-        protected long lastSecondDownFrame = -10000; 
+        protected long lastSecondDownFrame = INVALIDFRAME; 
 
         /// <summary>
         /// for drag check frame gap 
         /// </summary>
-        protected long lastDragFrame = -10000;
+        protected long lastDragFrame = INVALIDFRAME;
 
         /// <summary>
         /// for drag check frame gap 
         /// </summary>
-        protected long lastZoomFrame = -10000;
+        protected long lastZoomFrame = INVALIDFRAME;
 
         /// <summary>
         /// for drag check frame gap 
         /// </summary>
-        protected long lastRotateFrame = -10000; 
+        protected long lastRotateFrame = INVALIDFRAME; 
 
         /// <summary>
         /// for drag check frame gap
         /// </summary>
-        protected long lastZoomRotateFrame = -10000;
+        protected long lastZoomRotateFrame = INVALIDFRAME;
 
         protected Canvas CanvasParent
         {

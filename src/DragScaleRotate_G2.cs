@@ -24,7 +24,7 @@ namespace RALNOLIO.Multitouch
         /// <summary>
         /// Converts the radians from Math.Atan2 into the degrees that Matrix.Rotate takes.
         /// </summary>
-        internal const double RADIAN2DEGREEFACTOR = 57.29577951308232;
+        internal const double RADIAN2DEGREEFACTOR = TouchUtil.RADIAN2DEGREEFACTOR;
 
         protected System.Windows.Controls.Canvas CanvasParent { get; private set; }
 
@@ -125,15 +125,15 @@ namespace RALNOLIO.Multitouch
         /// <summary>
         /// 避免第二只手落手的瞬间触发Zoom或rotate
         /// </summary>
-        protected Int64 lastSecondDownFrame = -10000;
+        protected Int64 lastSecondDownFrame = INVALIDFRAME;
 
         /// <summary>
         /// 避免Zoom、Rotate瞬间跳跃
         /// </summary>
-        protected Int64 lastDragFrame = -10000;
-        protected Int64 lastZoomFrame = -10000;
-        protected Int64 lastRotateFrame = -10000;
-        protected Int64 lastZoomRotateFrame = -10000;
+        protected Int64 lastDragFrame = INVALIDFRAME;
+        protected Int64 lastZoomFrame = INVALIDFRAME;
+        protected Int64 lastRotateFrame = INVALIDFRAME;
+        protected Int64 lastZoomRotateFrame = INVALIDFRAME;
 
         /// <summary>
         /// The first touch resolves the element, its Canvas parent and its window. The second touch

@@ -79,8 +79,7 @@ namespace RALNOLIO.Multitouch
                 return true;
             }
             double difference = value1 - value2;
-            // Tolerance equals the Epsilon constant.
-            return (difference < 1.53E-06) && (difference > -1.53E-06);
+            return (difference < Epsilon) && (difference > -Epsilon);
         }
 
         internal static Point Interpolate(Point pt1, Point pt2, double ratio)

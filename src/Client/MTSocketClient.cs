@@ -49,7 +49,7 @@ namespace RALNOLIO.Multitouch.Client
         {
             // There are 32 slots, and ParseTouchData ignores any id outside 0 to 31.
             rawTouchBlobs = new RawBlob[32];
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < rawTouchBlobs.Length; i++)
             {
                 rawTouchBlobs[i] = new RawBlob();
                 rawTouchBlobs[i].id = i;
@@ -340,7 +340,7 @@ namespace RALNOLIO.Multitouch.Client
                             XmlNodeList argList = pNode.SelectNodes("array")[0].ChildNodes;
                             int setid = int.Parse(argList[0].InnerText);
 
-                            if (setid < 32 && setid >= 0)
+                            if (setid < rawTouchBlobs.Length && setid >= 0)
                             {
                                 int blobAction = int.Parse(argList[1].InnerText);
                                 // Only legal transitions are accepted: after DOWN or MOVE comes
@@ -373,7 +373,7 @@ namespace RALNOLIO.Multitouch.Client
                                        new Action(delegate
                                        {
                                            int count = 0;
-                                           for (int ib = 0; ib < 32; ib++)
+                                           for (int ib = 0; ib < rawTouchBlobs.Length; ib++)
                                            {
                                                if (rawTouchBlobs[ib].isNewAction == true)
                                                {
@@ -406,7 +406,7 @@ namespace RALNOLIO.Multitouch.Client
             MultiTouch.mainWinRef.Dispatcher.Invoke(DispatcherPriority.Input,
                              new Action(delegate()
                              {
-                                 for (int ib = 0; ib < 32; ib++)
+                                 for (int ib = 0; ib < rawTouchBlobs.Length; ib++)
                                  {
                                      if (rawTouchBlobs[ib].action != (int)TouchAction.TouchUp)
                                      {

@@ -153,7 +153,7 @@ namespace RALNOLIO.Multitouch.Client
                 rawTouchBlobs = new RawBlob[32];
             }
 
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < rawTouchBlobs.Length; i++)
             {
                 RawBlob.rawTouchBlobs[i] = new RawBlob();
                 RawBlob.rawTouchBlobs[i].id = i;

@@ -18,8 +18,8 @@ namespace RALNOLIO.Multitouch.Controls
         #region FIELD
 
         /// <summary>
-        /// Topmost windows start counting their Z_Index from this base; SearchMaxZOrder uses the
-        /// same 10000.
+        /// Topmost windows start counting their Z_Index from this base, the others from
+        /// NORMAL_ZORDER_BASE.
         /// </summary>
         public const uint TOPMOST_ZORDER_BASE = 10000;
 
@@ -77,7 +77,7 @@ namespace RALNOLIO.Multitouch.Controls
 
         private uint SearchMaxZOrder()
         {
-            uint maxZIndex = this.Topmost? (uint)10000 : 0;
+            uint maxZIndex = this.Topmost? TOPMOST_ZORDER_BASE : NORMAL_ZORDER_BASE;
             foreach (ITableWindow win in Windows)
             {
                 if (win != this)
