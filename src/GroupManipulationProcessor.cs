@@ -232,7 +232,7 @@ namespace RALNOLIO.Multitouch
             {
                 b = _blobs[i];
                 // Cloned so the snapshot keeps this frame's position after the live blob changes.
-                _lastBlobs[b.ID] = (BlobInfo)b.Clone();
+                _lastBlobs[b.ID] = b.Clone();
             }
 
             int tc = _lastBlobs.Count();

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Windows;
 
 
@@ -70,7 +69,7 @@ namespace RALNOLIO.Multitouch
         {
             if (this.UIObj == null) return;
 
-            int count = Manager.TouchIDs.Count(e => true);
+            int count = Manager.TouchIDs.Count;
             // Touch counts outside this range, other than zero, do nothing this frame.
             if (count >= MinTouchCount && count <= MaxTouchCount)
             {

@@ -60,7 +60,7 @@ namespace RALNOLIO.Multitouch
             double maxX = 0;
             double maxY = 0;
 
-            for (int i = 0; i < (int)Manager.TouchIDs.Count; i++)
+            for (int i = 0; i < Manager.TouchIDs.Count; i++)
             {
                 int id = Manager.TouchIDs[i];
                 var curr = Manager.GetBlobInfo(id);

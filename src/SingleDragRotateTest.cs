@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Windows;
 
 namespace RALNOLIO.Multitouch
@@ -63,7 +62,7 @@ namespace RALNOLIO.Multitouch
             {
                 return;
             }
-            int count = Manager.TouchIDs.Count();
+            int count = Manager.TouchIDs.Count;
             // Nonzero counts outside MinTouchCount..MaxTouchCount do nothing and leave IsActive
             // unchanged.
             if (count >= MinTouchCount && count <= MaxTouchCount)

@@ -306,7 +306,7 @@ namespace RALNOLIO.Multitouch
                 return;
 
             RoutedEvent basicEvt = basicEvts[(int)action];
-            if ((int)action == (int)TouchAction.TouchDown)
+            if (action == TouchAction.TouchDown)
             {
                 // The element under the finger at press time owns every later basic event for this
                 // touch.
@@ -322,7 +322,7 @@ namespace RALNOLIO.Multitouch
                 Dispatcher.DispatchBasicEvent(args, dndBlob.DownObj);
             }
 
-            if ((int)action == (int)TouchAction.TouchDown)
+            if (action == TouchAction.TouchDown)
             {
                 TouchEventArgs args2 = new TouchEventArgs(TouchEvent.TouchEnterEvent, id, xx, yy, width, height);
                 Dispatcher.DispatchBasicEvent(args2, currentDisobj);

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Windows;
 using System.Collections.ObjectModel;
 
@@ -139,7 +138,7 @@ namespace RALNOLIO.Multitouch
                 // reuse the oldest entry once the buffer is full
                 if (_inertiaInfors.Count == MAX_CAPACITY)
                 {
-                    bufferInfo = _inertiaInfors.ElementAt(0);
+                    bufferInfo = _inertiaInfors[0];
 
                     _inertiaInfors.RemoveAt(0);
                     bufferInfo.frameID = frameID;

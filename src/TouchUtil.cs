@@ -84,9 +84,8 @@ namespace RALNOLIO.Multitouch
 
         internal static Point Interpolate(Point pt1, Point pt2, double ratio)
         {
-            // The assignments change only the copy of pt1, which is a struct passed by value.
-            return new Point(pt1.X = pt1.X + (pt2.X - pt1.X) * ratio,
-                             pt1.Y = pt1.Y + (pt2.Y - pt1.Y) * ratio);
+            return new Point(pt1.X + (pt2.X - pt1.X) * ratio,
+                             pt1.Y + (pt2.Y - pt1.Y) * ratio);
         }
 
         /// <summary>

@@ -64,8 +64,7 @@ namespace RALNOLIO.Multitouch.Client
                     if (RawBlob.CheckInputBlob(x, y, action, rawTouchBlob.lastAction)
                         && RawBlob.CheckIsMoving(rawTouchBlob.x, rawTouchBlob.y, x, y, action))
                     {
-                        RawBlobStruct obj;
-                        obj = new RawBlobStruct();
+                        RawBlobStruct obj = new RawBlobStruct();
                         obj.action = action;
                         obj.x = x;
                         obj.y = y;
@@ -90,7 +89,7 @@ namespace RALNOLIO.Multitouch.Client
             if (Blob.touchIDs.IndexOf(id) >= 0)
                 return false;
 
-            return System.Linq.Enumerable.Count(Blob.touchIDs) >= TouchOptions.MaxTouchCount;
+            return Blob.touchIDs.Count >= TouchOptions.MaxTouchCount;
         }
     }
 }

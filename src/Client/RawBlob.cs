@@ -126,8 +126,7 @@ namespace RALNOLIO.Multitouch.Client
             // empty it returns null and leaves the body unchanged.
             if (this.waitingList.Count() > 0)
             {
-                RawBlobStruct objRawTouch;
-                objRawTouch = this.waitingList[0];
+                RawBlobStruct objRawTouch = this.waitingList[0];
                 this.body.x = objRawTouch.x;
                 this.body.y = objRawTouch.y;
                 this.body.w = objRawTouch.w;

@@ -36,8 +36,7 @@ namespace RALNOLIO.Multitouch.Client
             // Takes from the front and returns null when empty.
             if (this.Count() > 0)
             {
-                RawBlobStruct objRawTouch;
-                objRawTouch = this[0];
+                RawBlobStruct objRawTouch = this[0];
                 this.RemoveAt(0);
                 return objRawTouch;
             }

@@ -166,18 +166,18 @@ namespace RALNOLIO.Multitouch.Controls
         {
             // sender is a Window only in the window's own class handler. Its tunneling handler
             // runs before its children's, so each event is forwarded once, at the window.
-            HandleMouseAction(args, sender as Window, (int)MouseAction.MouseDown);
+            HandleMouseAction(args, sender as Window, MouseAction.MouseDown);
             args.Handled = !EnableMouseEvent;
         }
 
         private static void HandleITableLeftMouseUp(Object sender, MouseButtonEventArgs args)
         {
-            HandleMouseAction(args, sender as Window, (int)MouseAction.MouseUp);
+            HandleMouseAction(args, sender as Window, MouseAction.MouseUp);
             args.Handled = !EnableMouseEvent;
         }
         private static void HandleITableLeftMouseMove(Object sender, MouseEventArgs args)
         {
-            HandleMouseAction(args, sender as Window, (int)MouseAction.MouseMove);
+            HandleMouseAction(args, sender as Window, MouseAction.MouseMove);
             args.Handled = !EnableMouseEvent;
         }
 
@@ -187,7 +187,7 @@ namespace RALNOLIO.Multitouch.Controls
         }
 
 
-        private static void HandleMouseAction(MouseEventArgs e, Window win, int action)
+        private static void HandleMouseAction(MouseEventArgs e, Window win, MouseAction action)
         {
             if (win != null)
             {
@@ -197,13 +197,13 @@ namespace RALNOLIO.Multitouch.Controls
                 position = win.PointToScreen(position);
                 switch (action)
                 {
-                    case (int)MouseAction.MouseDown:
+                    case MouseAction.MouseDown:
                         MouseInput.Instance.HandleMouseDown((int)position.X, (int)position.Y);
                         break;
-                    case (int)MouseAction.MouseMove:
+                    case MouseAction.MouseMove:
                         MouseInput.Instance.HandleMouseMove((int)position.X, (int)position.Y);
                         break;
-                    case (int)MouseAction.MouseUp:
+                    case MouseAction.MouseUp:
                         MouseInput.Instance.HandleMouseUp((int)position.X, (int)position.Y);
                         break;
                 }

@@ -29,14 +29,10 @@ namespace RALNOLIO.Multitouch.Controls.Primitives
             // 只手指觸發一次單點
             if (e.ClickCount == 1)
             {
-                // 擷取事件發送源
-                ButtonBase asource = (ButtonBase)TouchElement;
-                // 建立可沿事件樹結構傳遞的路由事件
-                System.Windows.RoutedEventArgs eargs = new RoutedEventArgs(ButtonBase.ClickEvent, this);
                 // 在事件源上發送 Buttonbase 控制項的 Click 路由事件
-                asource.RaiseEvent(eargs);
+                TouchElement.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent, this));
                 // 如果定義了 Command 屬性，則執行這個屬性
-                CommandHelperWrapper.ExecuteCommandSource(asource);
+                CommandHelperWrapper.ExecuteCommandSource(TouchElement);
             }
         }
     }
