@@ -26,15 +26,15 @@ namespace RALNOLIO.Multitouch
         /// </summary>
         internal const double RADIAN2DEGREEFACTOR = TouchUtil.RADIAN2DEGREEFACTOR;
 
-        protected System.Windows.Controls.Canvas CanvasParent { get; private set; }
+        protected Canvas CanvasParent { get; private set; }
 
-        protected System.Windows.UIElement UIElement
+        protected UIElement UIElement
         {
             get { return UIObj; }
         }
 
-        System.Windows.Window _windowParent;
-        System.Windows.UIElement UIObj;
+        Window _windowParent;
+        UIElement UIObj;
 
         public bool CanDrag
         {
@@ -172,17 +172,17 @@ namespace RALNOLIO.Multitouch
         {
             if (UIObj == null)
             {
-                UIObj = Obj as System.Windows.UIElement;
+                UIObj = Obj as UIElement;
             }
 
             if (UIObj == null) return;
 
             if (CanvasParent == null)
             {
-                System.Windows.FrameworkElement fe = this.Obj as System.Windows.FrameworkElement;
+                FrameworkElement fe = this.Obj as FrameworkElement;
                 if (fe != null)
                 {
-                    CanvasParent = fe.Parent as System.Windows.Controls.Canvas;
+                    CanvasParent = fe.Parent as Canvas;
                 }
             }
 
@@ -191,7 +191,7 @@ namespace RALNOLIO.Multitouch
                 int count = Application.Current.Windows.Count;
                 for (int i = 0; i < count; i++)
                 {
-                    System.Windows.Window window = Application.Current.Windows[i];
+                    Window window = Application.Current.Windows[i];
                     if (TouchUtil.IsAncestor(window, UIObj))
                     {
                         _windowParent = window;
@@ -231,7 +231,7 @@ namespace RALNOLIO.Multitouch
                         // resumes at 105.
                         if (IsTooClose(frameID, this.lastZoomRotateFrame, 4L)) return;
                         bi0 = this.Manager.GetBlobInfo(this.Manager.TouchIDs[0]);
-                        System.Windows.Point ptMiddle = this.CanvasParent.PointFromScreen(bi0.Center);
+                        Point ptMiddle = this.CanvasParent.PointFromScreen(bi0.Center);
 
                         if (lastDragFrame < frameID - 1) // 注意之前没有拖屏过或者隔了超过1个frame之后第一次拖屏
                         {
@@ -373,7 +373,7 @@ namespace RALNOLIO.Multitouch
 
             // The element origin's screen position with the transform's own translation taken out.
             // OnScaleRotate subtracts this from the new offset.
-            System.Windows.Point pt = UIObj.PointToScreen(new Point(0, 0));
+            Point pt = UIObj.PointToScreen(new Point(0, 0));
             startOffsetX = pt.X - UIObj.RenderTransform.Value.OffsetX;
             startOffsetY = pt.Y - UIObj.RenderTransform.Value.OffsetY;
         }
